@@ -12,7 +12,8 @@ namespace RollOfTheScout
     {
         /// <summary>
         /// This starts as null, so the first Apply always runs. It is set before reading, so if
-        /// reading or writing throws, the same file is skipped until its time or size changes.
+        /// reading or writing throws, the same file is skipped until its time or size changes, and
+        /// set again after writing, so the file just written counts as unchanged.
         /// </summary>
         private static string _lastStamp;
         private static float _nextTick;
@@ -35,6 +36,8 @@ namespace RollOfTheScout
                 // One CRLF anywhere makes the whole output CRLF; otherwise every line ends in \n.
                 string nl = text.IndexOf("\r\n", StringComparison.Ordinal) >= 0 ? "\r\n" : "\n";
                 string[] lines = text.Replace("\r\n", "\n").Split('\n');
+                // The final newline ends the last line; the empty piece after it is no line of its own.
+                if (lines.Length > 1 && lines[lines.Length - 1].Length == 0) { Array.Resize(ref lines, lines.Length - 1); }
 
                 List<string> head = new List<string>();
                 List<KeyValuePair<string, List<string>>> blocks = new List<KeyValuePair<string, List<string>>>();
@@ -86,6 +89,7 @@ namespace RollOfTheScout
                 }
 
                 File.WriteAllText(path, sb.ToString());
+                _lastStamp = File.GetLastWriteTimeUtc(path).Ticks + ":" + new FileInfo(path).Length;
             }
             catch { }
         }

@@ -75,7 +75,7 @@ namespace RollOfTheScout
         /// <summary>绑定一条配置项。section/key/desc 交由 ConfigLocalization 按当前语言给出，
         /// 并把该 section 收进 SectionOrder，用于把 .cfg 的场景分隔符排成固定顺序。</summary>
         private static ConfigEntry<T> BindL<T>(
-            ConfigFile config, string zhSection, string zhKey, T defaultValue, string zhDescription)
+            this ConfigFile config, string zhSection, string zhKey, T defaultValue, string zhDescription)
         {
             // SectionOrder stores the localized section name, which is the same string Bind
             // receives. Key and Desc, however, are looked up by the Chinese section and key. The
