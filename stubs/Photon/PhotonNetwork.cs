@@ -156,8 +156,10 @@ namespace Photon.Pun
         private int _ownerActorNr;
 
         public int ViewID { get; set; }
-        public Player Owner => _ownerActorNr == 0 ? PhotonNetwork.MasterClient : PhotonNetwork.CurrentRoom?.GetPlayer(_ownerActorNr);
-        public bool IsMine => Owner != null && Owner == PhotonNetwork.LocalPlayer;
+        /// <summary>The player who made the view; null for a room object, which the master client controls.</summary>
+        public Player Owner => _ownerActorNr == 0 ? null : PhotonNetwork.CurrentRoom?.GetPlayer(_ownerActorNr);
+        public Player Controller => _ownerActorNr == 0 ? PhotonNetwork.MasterClient : Owner;
+        public bool IsMine => Controller != null && Controller == PhotonNetwork.LocalPlayer;
         public bool IsRoomView => _ownerActorNr == 0;
 
         private void Awake()

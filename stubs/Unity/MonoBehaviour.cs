@@ -97,8 +97,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Stand-in only: the engine's player loop. RunFrame advances Time, calls Update on live behaviours, resumes the
-    /// coroutines that are due, then calls OnGUI. Machine tells which machine's code runs now, for one process that
-    /// holds every machine of a room.
+    /// coroutines that are due, calls OnGUI, then destroys what was destroyed during the frame. Machine tells which
+    /// machine's code runs now, for one process that holds every machine of a room.
     /// </summary>
     public static class Engine
     {
@@ -134,6 +134,12 @@ namespace UnityEngine
                     if (Active(b) && co.Due) RunAs(b.machine, () => co.Step(b));
             GUI.Drawn.Clear();
             foreach (MonoBehaviour b in Behaviours().Where(Active)) b.Send("OnGUI");
+            while (Object.PendingDestroy.Count > 0)
+            {
+                Object obj = Object.PendingDestroy[0];
+                Object.PendingDestroy.RemoveAt(0);
+                Object.DestroyNow(obj);
+            }
         }
 
         /// <summary>Runs frames for the given game time.</summary>
@@ -145,8 +151,9 @@ namespace UnityEngine
         /// <summary>Destroys every object and sets the clock, input and scene back, for a new session.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.All.ToArray()) if (go.transform.parent == null) Object.Destroy(go);
+            foreach (GameObject go in GameObject.All.ToArray()) if (go.transform.parent == null) Object.DestroyNow(go);
             GameObject.All.Clear();
+            Object.PendingDestroy.Clear();
             Time.Reset();
             Input.Reset();
             SceneManagement.SceneManager.LoadScene("SampleScene");

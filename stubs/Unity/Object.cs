@@ -30,7 +30,15 @@ namespace UnityEngine
         public static bool operator !=(Object x, Object y) => !(x == y);
         public static implicit operator bool(Object exists) => exists != null;
 
+        /// <summary>As in the engine, the object goes at the end of the frame (Engine.RunFrame), and stays usable until then.</summary>
         public static void Destroy(Object obj)
+        {
+            if (obj != null && !PendingDestroy.Contains(obj)) PendingDestroy.Add(obj);
+        }
+
+        internal static readonly List<Object> PendingDestroy = new List<Object>();
+
+        internal static void DestroyNow(Object obj)
         {
             if (obj == null) return;
             if (obj is GameObject go) go.DestroyTree();
