@@ -15,6 +15,7 @@ using UnityEngine;
 using static CharacterAfflictions;
 namespace RollOfTheScout
 {
+    using Player = Photon.Realtime.Player;
     public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
     {
         /// <summary>

@@ -8,6 +8,7 @@ using UnityEngine;
 
 namespace RollOfTheScout
 {
+    using Player = Photon.Realtime.Player;
     public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
     {
         private void PollMilesCurse(List<Character> characters)

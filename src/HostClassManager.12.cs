@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 using Zorro.Core;
 
 namespace RollOfTheScout;
+using Player = Photon.Realtime.Player;
 
 public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 {

@@ -52,7 +52,7 @@ namespace RollOfTheScout
 				{
 					if (!HostClassManager.IsDead(character))
 					{
-						if (!this.HasOtherPlayerWithin(character, num3))
+						if (!HasOtherPlayerWithin(character, num3))
 						{
 							List<CharacterAfflictions.STATUSTYPE> list = new List<CharacterAfflictions.STATUSTYPE>();
 							foreach (CharacterAfflictions.STATUSTYPE statustype in programmerStatusTypes)
@@ -400,7 +400,7 @@ namespace RollOfTheScout
 		private bool HasProgrammerInsect(Character p)
 		{
 			// Holding any of the three configured insect items blocks copying for this cycle.
-			return this.CountItemInInventory(p, ModConfig.Programmer.BugTickItem.Value) > 0 || this.CountItemInInventory(p, ModConfig.Programmer.BugScorpionItem.Value) > 0 || this.CountItemInInventory(p, ModConfig.Programmer.BugWormItem.Value) > 0;
+			return CountItemInInventory(p, ModConfig.Programmer.BugTickItem.Value) > 0 || CountItemInInventory(p, ModConfig.Programmer.BugScorpionItem.Value) > 0 || CountItemInInventory(p, ModConfig.Programmer.BugWormItem.Value) > 0;
 		}
 
 		private static bool HasObtainableProgrammerCopyEffect(ClassType cls)

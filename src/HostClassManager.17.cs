@@ -8,9 +8,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using ExitGames.Client.Photon;
 using Zorro.Core;
-using WeightedItem = RollOfTheScout.CandyPools.WeightedItem;
+using WeightedItem = RollOfTheScout.WeightedItem;
 
 namespace RollOfTheScout;
+using Player = Photon.Realtime.Player;
 
 public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 {
@@ -53,7 +54,6 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
     private readonly HashSet<string> _necromancerFirstHumanRevive = new();
     private readonly Dictionary<string, RescueTask> _rescuePending = new();
     private readonly Dictionary<string, string> _rescueAwaitCarry = new();
-    private readonly Dictionary<string, float> _rescueCooldownUntil = new();
     private readonly Dictionary<string, float> _dutyCooldownUntil = new();
     private readonly Dictionary<string, float> _narcissistSunscreenGuardUntil = new();
     private readonly Dictionary<string, float> _narcissistStatusCooldownUntil = new();

@@ -9,6 +9,7 @@ using ExitGames.Client.Photon;
 using Zorro.Core;
 
 namespace RollOfTheScout;
+using Player = Photon.Realtime.Player;
 
 public sealed partial class HostClassManager
 {
@@ -391,7 +392,7 @@ public sealed partial class HostClassManager
             if (!includeSelf && c == planter) continue;
             // Curse and petrify are kept, so the petrify cost below can't be undone by another
             // planter's cleanse.
-            HostApi.ClearNegativeStatuses(c, preservePetrify: true, preserveCurse: true);
+            HostApi.ClearNegativeStatuses(c, excludeCurse: true, excludePetrify: true);
             touched++;
         }
         Plugin.Log.LogInfo($"[RollOfTheScout] 执旗：{Nick(planter)} 插旗净化，半径 {radius:0.#} 米内 {touched} 名玩家" +
@@ -488,8 +489,8 @@ public sealed partial class HostClassManager
                 GrantInfiniteStamina(character, "执旗");
                 break;
             case "加速":
-                GrantSprint(character, "执旗", applyDrowsyClear: true,
-                    drowsyClearAmount: ModConfig.StandardBearer.SprintDrowsyClearAmount.Value);
+                GrantSprint(character, "执旗", clearDrowsyAfter: true,
+                    clearAmount: ModConfig.StandardBearer.SprintDrowsyClearAmount.Value);
                 break;
             case "无敌":
                 FeedTransientItem(character, "FortifiedMilk", "执旗");

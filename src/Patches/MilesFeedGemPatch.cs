@@ -45,11 +45,11 @@ namespace RollOfTheScout.Patches
                 if (target == null) { return; }
 
                 // The target's downed state is read before the original runs. A downed target
-                // gives FeedDowned and any other gives FeedOther. Harmony passes this value to
+                // gives FeedDowned and any other gives FeedNormal. Harmony passes this value to
                 // Postfix as __state.
                 __state = HostClassManager.IsDowned(target)
                     ? HostClassManager.MilesGemUsage.FeedDowned
-                    : HostClassManager.MilesGemUsage.FeedOther;
+                    : HostClassManager.MilesGemUsage.FeedNormal;
                 // The snapshot reads the item's holder, so it records the giver's pre-use petrify,
                 // not the target's.
                 MilesGemUsePatch.Snapshot(__instance);

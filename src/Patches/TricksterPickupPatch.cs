@@ -30,9 +30,9 @@ namespace RollOfTheScout.Patches
                 if (manager.GetClassOf(character) != ClassType.Trickster) { return true; }
 
                 string candyName;
-                // None means no conversion, so the original pickup runs.
+                // Keep means no conversion, so the original pickup runs.
                 if (manager.OnTricksterPickup(__instance, character, out candyName) ==
-                    HostClassManager.TricksterPickupResult.None) { return true; }
+                    HostClassManager.TricksterPickupResult.Keep) { return true; }
 
                 // 物品被移除：销毁不入包，改给糖果。
                 HostApi.ConsumePickedItem(__instance);
