@@ -64,13 +64,16 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback {
         // The host needs a non-empty ledger; a client needs a received snapshot.
         bool showPanel = ClassListVisible() && ModConfig.General.Enabled.Value
             && (Photon.Pun.PhotonNetwork.IsMasterClient ? _ledger.Count > 0 : _hasRemoteSnapshot);
+        // As in IMGUI, the intro shows only with the class list.
         if (!showPanel) {
             PeakNativeUi.NativeOverlay.SetPanelHidden();
+            PeakNativeUi.NativeOverlay.SetClassIntroHidden();
             return;
         }
         List<string> lines = BuildClassListLines();
         if (lines.Count == 0) {
             PeakNativeUi.NativeOverlay.SetPanelHidden();
+            PeakNativeUi.NativeOverlay.SetClassIntroHidden();
             return;
         }
         string title = ClassListTitle();

@@ -30,6 +30,7 @@ namespace RollOfTheScout.PeakNativeUi
         {
             if (_root != null) return true;
             _root = new GameObject("RollOfTheScout.NativeOverlay");
+            _root.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
             _panel = AddText("ClassList");
             _intro = AddText("ClassIntro");
             _toast = AddText("Toasts");
