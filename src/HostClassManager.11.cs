@@ -364,7 +364,7 @@ namespace RollOfTheScout
 
             // 仅当跳舞的人自身就是舞王时，才以其为中心强制欢呼；
             // 由被强制者跳舞触发的事件不再强制，避免无限连锁。
-            if (_ledger.GetClass(dancer) == ClassType.Dancer)
+            if (_ledger.GetClass(dancer) == ClassType.Dancer && dancer.photonView.ViewID != _forcedEmoteViewId)
             {
                 ForceNearbyPlayersToDance(dancer);
             }
