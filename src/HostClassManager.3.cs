@@ -702,9 +702,9 @@ namespace RollOfTheScout
             float refined = ModConfig.Narcissist.RefinedStamina.Value;
             if (refined != 0f) HostApi.BoostExtraStamina(character, refined);
             float petrify = ModConfig.Narcissist.ChemicalPetrify.Value;
-            // Only a positive petrify value applies Redfall, while refined stamina applies
+            // Only a positive petrify value applies petrify, while refined stamina applies
             // whenever it is nonzero.
-            if (petrify > 0f) HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Redfall, petrify);
+            if (petrify > 0f) HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Petrify, petrify);
             Plugin.Log.LogInfo("[RollOfTheScout] 精致/化学中毒：" + Nick(character) + " 用完 1 瓶防晒喷雾，额外体力+" + (refined * 100f).ToString("0.#") + "、石化+" + (petrify * 100f).ToString("0.#"));
         }
 

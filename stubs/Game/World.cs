@@ -184,11 +184,12 @@ public class CheckpointFlag : MonoBehaviourPun
     public void SetColor(Vector3 rgb) => color = new Color(rgb.x, rgb.y, rgb.z);
 }
 
-/// <summary>A tornado drifts between the spawner's TornadoPoints; with no spawner it stays where it is.</summary>
+/// <summary>A tornado drifts from one of the spawner's TornadoPoints to the next; one never initialised has no spawner to pick from.</summary>
 public class Tornado : MonoBehaviourPun
 {
     public PhotonView spawner;
     public Transform target;
+    public float speed = 5f;
 
     [PunRPC]
     public void RPCA_InitTornado(int spawnerViewID)
@@ -197,11 +198,18 @@ public class Tornado : MonoBehaviourPun
         PickTarget();
     }
 
+    private void Update()
+    {
+        Vector3 to = target != null ? target.position - transform.position : Vector3.zero;
+        if (target == null || to.magnitude <= speed * Time.deltaTime) PickTarget();
+        else transform.position += to / to.magnitude * speed * Time.deltaTime;
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void PickTarget()
     {
-        Transform points = spawner != null ? spawner.transform.Find("TornadoPoints") : null;
-        target = points != null && points.childCount > 0 ? points.GetChild(UnityEngine.Random.Range(0, points.childCount)) : null;
+        Transform points = spawner.transform.Find("TornadoPoints");
+        target = points.GetChild(UnityEngine.Random.Range(0, points.childCount));
     }
 }
 
