@@ -269,8 +269,8 @@ namespace RollOfTheScout
                     return;
                 }
                 // Reports are taken only from ready clients. A parsed report refreshes both
-                // timestamps. Only the downed-feed heal with rule zero is counted, and no effect
-                // is applied from it.
+                // timestamps. Every use except the downed-feed heal with rule zero is counted, and
+                // no effect is applied from it.
                 if (clientType != 9 || !IsMilesLocalReady(sender)) return;
                 if (!MilesSoulLocal.TryParseUsageReport(clientPayload, out string gemName, out int usageType)) return;
                 _milesLocalClients[sender] = Time.time;
@@ -278,7 +278,7 @@ namespace RollOfTheScout
                 Character character = FindCharacterByActor(sender);
                 if (character == null || _ledger.GetClass(character) != ClassType.MilesSoul) return;
                 MilesGemUsage usage = (MilesGemUsage)usageType;
-                if (gemName == "Amulet_Healing" && usage == MilesGemUsage.FeedDowned && ModConfig.MilesSoul.RuleZeroHealAssist.Value)
+                if (!(gemName == "Amulet_Healing" && usage == MilesGemUsage.FeedDowned && ModConfig.MilesSoul.RuleZeroHealAssist.Value))
                     CountMilesGemUse(character);
             }
             catch (Exception ex)
@@ -382,7 +382,7 @@ namespace RollOfTheScout
                 if (extra != 0f) HostApi.BoostExtraStamina(character, extra);
                 Plugin.Log.LogInfo($"[RollOfTheScout] 童军的野心：{Nick(character)} 使用，饥饿-{hunger * 100f:0.#}、石化-{petrify * 100f:0.#}、额外体力+{extra * 100f:0.#}");
             }
-            if (gemName == "Amulet_Healing" && usage == MilesGemUsage.FeedDowned && ModConfig.MilesSoul.RuleZeroHealAssist.Value)
+            if (!(gemName == "Amulet_Healing" && usage == MilesGemUsage.FeedDowned && ModConfig.MilesSoul.RuleZeroHealAssist.Value))
                 CountMilesGemUse(character);
         }
 

@@ -125,12 +125,14 @@ public class Item : MonoBehaviourPun
         feedReceiverID = recieverID;
     }
 
-    /// <summary>The secondary use (feeding) finishes: the character the holder interacts with eats the item.</summary>
+    /// <summary>The secondary use (feeding) finishes: the character the holder interacts with eats the item; a gem costs its giver petrify as a use does.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void FinishCastSecondary()
     {
         Character target = Interaction.instance != null ? Interaction.instance.BestCharacter : null;
-        if (canUseOnFriend && target != null) Consume(target.photonView.ViewID);
+        if (!canUseOnFriend || target == null) return;
+        GetComponent<Peak.GemAction>()?.Pay();
+        Consume(target.photonView.ViewID);
     }
 
     /// <summary>A backpack's stored item is taken out of the backpack it lies in.</summary>
@@ -353,7 +355,7 @@ namespace Peak
     {
         public int petrifyCost = 5;
 
-        protected void Pay() => item.holderCharacter?.data.SetPetrify(item.holderCharacter.data.petrifyAmount + petrifyCost);
+        internal void Pay() => item.holderCharacter?.data.SetPetrify(item.holderCharacter.data.petrifyAmount + petrifyCost);
     }
 
     public class Action_HealingGem : GemAction
