@@ -55,9 +55,57 @@ internal sealed class Host : IDisposable
         return (BepInEx.Configuration.ConfigEntry<T>)group.GetType().GetProperty(entry).GetValue(group);
     }
 
+    /// <summary>Enables only Pacifist and these classes; any number roll Pacifist, which starts without a curse.</summary>
+    public Host Quiet(params ClassType[] also)
+    {
+        OnlyClasses(also.Append(ClassType.Pacifist).ToArray());
+        Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
+        ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+        return this;
+    }
+
+    /// <summary>Enables only the class and Firefighter: at least min players roll the class, any number Firefighter.</summary>
+    public Host AmongFirefighters(ClassType type, int min)
+    {
+        OnlyClasses(type, ClassType.Firefighter);
+        Group<int>(type, "MinPlayers").Value = min;
+        Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
+        return this;
+    }
+
     /// <summary>An item of that prefab, made by the host at the character's feet.</summary>
     public Item Spawn(string prefabName, Character near) =>
         PhotonNetwork.Instantiate("0_Items/" + prefabName, near.Center, Quaternion.identity).GetComponent<Item>();
+
+    /// <summary>The character picks up an item of that prefab made at its feet; what it then holds.</summary>
+    public Item Pick(Character c, string prefabName)
+    {
+        Spawn(prefabName, c).RequestPickup(c.photonView);
+        return c.data.currentItem;
+    }
+
+    /// <summary>The character eats an item of that prefab made at its feet, then the 0.5 s guard runs out.</summary>
+    public void Eat(Character c, string prefabName)
+    {
+        Spawn(prefabName, c).Consume(c.photonView.ViewID);
+        Run(0.6f);
+    }
+
+    /// <summary>The character's current amount of that status.</summary>
+    public static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
+
+    /// <summary>The prefab name in each of the character's item slots, "(empty)" where there is none.</summary>
+    public static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
+
+    /// <summary>Whether the character has an affliction of that type.</summary>
+    public static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
+
+    /// <summary>The look the room keeps for the character's player.</summary>
+    public static CharacterCustomizationData Look(Character c) =>
+        GameHandler.GetService<PersistentPlayerDataService>().GetPlayerData(c.photonView.Owner).customizationData;
+
+    /// <summary>The character plays the emote, as its own machine sends it to everyone.</summary>
+    public static void Emote(Character c, string emote) => c.photonView.RPC("RPCA_PlayRemove", RpcTarget.All, emote, false);
 
     public void Dispose()
     {

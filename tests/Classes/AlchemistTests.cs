@@ -1,31 +1,18 @@
 using System.Collections.Generic;
-using System.Linq;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class AlchemistTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Curse = CharacterAfflictions.STATUSTYPE.Curse;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
-
-        private static void Pick(Host host, Character c, string item) => host.Spawn(item, c).RequestPickup(c.photonView);
-
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made an Alchemist; tools all turn into the one given item.</summary>
         private static Host Room(string toolsBecome = "Balloon")
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             host.Run(1f);
             ModConfig.Alchemist.Enabled.Value = true;
             ModConfig.Alchemist.EquivStatusPool.Value = "Injury";
@@ -47,17 +34,17 @@ namespace Classes
             using var host = Room();
             Character alice = host["Alice"];
 
-            Pick(host, alice, "Compass");
+            host.Pick(alice, "Compass");
             Assert.Equal(new[] { "Balloon", "(empty)", "(empty)" }, Slots(alice));
             Assert.Equal(0.1f, Status(alice, Injury), 3);
 
-            Pick(host, alice, "Lantern");
+            host.Pick(alice, "Lantern");
             Assert.Equal(new[] { "Balloon", "Lantern", "(empty)" }, Slots(alice));
             Assert.Equal(0.1f, Status(alice, Injury), 3);
 
             host.Run(5f);
-            Pick(host, alice, "Flare");
-            Pick(host, alice, "Compass");
+            host.Pick(alice, "Flare");
+            host.Pick(alice, "Compass");
             Assert.Equal(new[] { "Balloon", "Lantern", "Flare" }, Slots(alice));
             Assert.Equal(0.2f, Status(alice, Injury), 3);
         }
@@ -77,8 +64,8 @@ namespace Classes
 
             Item berry = host.Spawn("Apple Berry Red", alice);
             berry.RequestPickup(alice.photonView);
-            Pick(host, alice, "Sports Drink");
-            Pick(host, alice, "Apple Berry Yellow");
+            host.Pick(alice, "Sports Drink");
+            host.Pick(alice, "Apple Berry Yellow");
             host.Run(0.1f);
             Assert.True(berry == null);
             Assert.Equal(new[] { "Sports Drink", "Apple Berry Yellow", "(empty)" }, Slots(alice));
@@ -87,9 +74,9 @@ namespace Classes
             Assert.Equal(0.05f, alice.data.extraStamina, 3);
 
             host.Run(1f);
-            Pick(host, alice, "Apple Berry Red");
+            host.Pick(alice, "Apple Berry Red");
             host.Run(1f);
-            Pick(host, alice, "Granola Bar");
+            host.Pick(alice, "Granola Bar");
             Assert.Equal(new[] { "Sports Drink", "Apple Berry Yellow", "Cure-All" }, Slots(alice));
         }
 
@@ -102,16 +89,16 @@ namespace Classes
             ModConfig.Alchemist.SageThreshold.Value = 2;
             ModConfig.Alchemist.SageStatueChance.Value = 1f;
 
-            Pick(host, alice, "Compass");
-            Pick(host, alice, "Compass");
+            host.Pick(alice, "Compass");
+            host.Pick(alice, "Compass");
             Assert.Equal(new[] { "Stone", "ScoutEffigy", "(empty)" }, Slots(alice));
 
             ModConfig.Alchemist.SageStatueChance.Value = 0f;
             ModConfig.Alchemist.SageDollChance.Value = 0f;
             ModConfig.Alchemist.SageGemChance.Value = 0f;
             alice.refs.afflictions.SetStatus(Curse, 0.3f);
-            Pick(host, alice, "Compass");
-            Pick(host, alice, "Compass");
+            host.Pick(alice, "Compass");
+            host.Pick(alice, "Compass");
             host.Run(0.5f);
             Assert.Equal(new[] { "Stone", "ScoutEffigy", "Stone" }, Slots(alice));
             Assert.Equal(0f, Status(alice, Injury), 3);

@@ -1,13 +1,11 @@
-using System.Linq;
 using RollOfTheScout;
 using Xunit;
+using static Host;
 
 namespace Classes
 {
     public class AssassinTests
     {
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         [Fact]
         public void Assassin_StartsWithDaggersAndBlowguns_WhichNoPickupRuleReplaces()
         {
@@ -30,9 +28,7 @@ namespace Classes
         public void Pickup_TurnsTheAssassinsFindsIntoWeaponsByChanceAndWeight_ExceptTheBlacklist()
         {
             using var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            host.Quiet();
             ModConfig.Assassin.InitDaggerCount.Value = 0;
             ModConfig.Assassin.InitBlowgunCount.Value = 0;
             host.Run(1f);

@@ -3,20 +3,16 @@ using RollOfTheScout;
 using UnityEngine;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class AstronautTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         /// <summary>Alice is the Astronaut from the start; everyone else rolls a Pacifist without a start curse.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Astronaut, ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet(ClassType.Astronaut);
             host.Ledger.ForceAssign(host["Alice"], ClassType.Astronaut);
             return host;
         }

@@ -3,21 +3,17 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static Host;
 
 namespace Classes
 {
     public class BandTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         /// <summary>The named players hold Band from the start; everyone else rolls a Pacifist without a start curse.</summary>
         private static Host Room(params string[] band)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Band, ClassType.Pacifist);
+            var host = new Host().Quiet(ClassType.Band);
             Host.Group<int>(ClassType.Band, "MaxPlayers").Value = band.Length;
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
             foreach (string name in band) host.Ledger.ForceAssign(host[name], ClassType.Band);
             return host;
         }

@@ -1,26 +1,19 @@
 using System;
-using System.Linq;
 using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class ChallengerTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>The roll makes the Host the one Challenger (its minimum is one) and everyone else a Firefighter.</summary>
         private static Host Room(Action config = null)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Challenger, ClassType.Firefighter);
-            ModConfig.Challenger.MinPlayers.Value = 1;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
+            var host = new Host().AmongFirefighters(ClassType.Challenger, 1);
             config?.Invoke();
             host.Run(1f);
             return host;

@@ -3,28 +3,20 @@ using System.Linq;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class ChaosEndermanTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         private static Item[] Lying(string name) =>
             Object.FindObjectsOfType<Item>().Where(i => i.GetName() == name && i.holderCharacter == null).ToArray();
 
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Chaos Enderman with every timer and chance off.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             host.Run(1f);
             ModConfig.ChaosEnderman.Enabled.Value = true;
             ModConfig.ChaosEnderman.TeleportIntervalSeconds.Value = 0f;

@@ -1,29 +1,18 @@
-using System.Linq;
 using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class CookTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Hunger = CharacterAfflictions.STATUSTYPE.Hunger;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Cook, with the timed abilities far off.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             ModConfig.Cook.StoveIntervalSeconds.Value = 0f;
             ModConfig.Cook.FoodIntervalSeconds.Value = 0f;
             ModConfig.Cook.StressIntervalSeconds.Value = 0f;

@@ -3,6 +3,7 @@ using RollOfTheScout;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
@@ -11,29 +12,17 @@ namespace Classes
         /// <summary>The roll makes the first players Daihao (the Host, then Alice: as many as its minimum) and everyone else a Firefighter.</summary>
         private static Host Room(int daihao = 1, Action config = null)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Daihao, ClassType.Firefighter);
-            ModConfig.Daihao.MinPlayers.Value = daihao;
+            var host = new Host().AmongFirefighters(ClassType.Daihao, daihao);
             ModConfig.Daihao.MaxPlayers.Value = daihao;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
             config?.Invoke();
             host.Run(1f);
             return host;
         }
 
-        private static CharacterCustomizationData Look(Character c) =>
-            GameHandler.GetService<PersistentPlayerDataService>().GetPlayerData(c.photonView.Owner).customizationData;
-
         /// <summary>The player's own machine sends its own look again, as it does after the scout is made.</summary>
         private static void OwnLook(Character c, int skin) =>
             GameHandler.GetService<PersistentPlayerDataService>().SetPlayerData(c.photonView.Owner,
                 new PersistentPlayerData { customizationData = new CharacterCustomizationData { currentSkin = skin, currentHat = 2, currentSash = 4 } });
-
-        private static void Eat(Host host, Character eater, string item)
-        {
-            host.Spawn(item, eater).Consume(eater.photonView.ViewID);
-            host.Run(0.6f);
-        }
 
         [Fact]
         public void MemeInfection_EatingTheMemeItemMakesTheEaterADaihao()
@@ -41,7 +30,7 @@ namespace Classes
             using var host = Room();
             Character bob = host["Bob"];
 
-            Eat(host, bob, "Egg");
+            host.Eat(bob, "Egg");
 
             Assert.Equal(ClassType.Daihao, host.Manager.GetClassOf(bob));
             Assert.Contains("Bob meme infection: Firefighter → Daihao", host.Screen);
@@ -53,12 +42,12 @@ namespace Classes
             using var host = Room();
             Character bob = host["Bob"];
 
-            Eat(host, bob, "NestEgg");
+            host.Eat(bob, "NestEgg");
             ModConfig.Daihao.MemeEnabled.Value = false;
-            Eat(host, bob, "Egg");
+            host.Eat(bob, "Egg");
             ModConfig.Daihao.MemeEnabled.Value = true;
             host.Ledger.ForceAssign(host["Host"], ClassType.Firefighter);
-            Eat(host, bob, "Egg");
+            host.Eat(bob, "Egg");
 
             Assert.Equal(ClassType.Firefighter, host.Manager.GetClassOf(bob));
         }

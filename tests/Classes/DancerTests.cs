@@ -3,6 +3,7 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static Host;
 
 namespace Classes
 {
@@ -13,18 +14,12 @@ namespace Classes
         /// <summary>The roll makes the first players Dancers (the Host, then Alice: as many as its minimum) and everyone else a Firefighter.</summary>
         private static Host Room(int dancers = 1, Action config = null)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Dancer, ClassType.Firefighter);
-            ModConfig.Dancer.MinPlayers.Value = dancers;
+            var host = new Host().AmongFirefighters(ClassType.Dancer, dancers);
             ModConfig.Dancer.MaxPlayers.Value = dancers;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
             config?.Invoke();
             host.Run(1f);
             return host;
         }
-
-        /// <summary>The character plays the emote, as its own machine sends it to everyone.</summary>
-        private static void Play(Character c, string emote) => c.photonView.RPC("RPCA_PlayRemove", RpcTarget.All, emote, false);
 
         [Fact]
         public void Cheer_ADancersDanceMakesTheLivingWithinItsRadiusDance()
@@ -34,7 +29,7 @@ namespace Classes
             carol.transform.position = new Vector3(0f, 0f, 100f);
             bob.data.isClimbing = true;
 
-            Play(host["Host"], Dance);
+            Emote(host["Host"], Dance);
 
             Assert.Equal(Dance, host["Alice"].refs.animations.lastEmote);
             Assert.Equal(Dance, bob.refs.animations.lastEmote);
@@ -49,10 +44,10 @@ namespace Classes
             Character bob = host["Bob"], carol = host["Carol"];
             carol.photonView.RPC("RPCA_Die", RpcTarget.All);
 
-            Play(host["Host"], "A_Scout_Emote_Shrug");
+            Emote(host["Host"], "A_Scout_Emote_Shrug");
             Assert.Null(bob.refs.animations.lastEmote);
 
-            Play(host["Host"], Dance);
+            Emote(host["Host"], Dance);
             Assert.Equal(Dance, host["Alice"].refs.animations.lastEmote);
             Assert.Equal(Dance, bob.refs.animations.lastEmote);
             Assert.Null(carol.refs.animations.lastEmote);
@@ -67,15 +62,15 @@ namespace Classes
             Character dancer = host["Host"], alice = host["Alice"], carol = host["Carol"];
             carol.transform.position = new Vector3(0f, 0f, 100f);
 
-            Play(alice, Dance);
-            Play(alice, Dance);
+            Emote(alice, Dance);
+            Emote(alice, Dance);
             Assert.Equal(0.025f, alice.data.extraStamina, 3);
             Assert.Equal(0.025f, dancer.data.extraStamina, 3);
             Assert.Null(host["Bob"].refs.animations.lastEmote);
 
             host.Run(1.1f);
-            Play(alice, Dance);
-            Play(carol, Dance);
+            Emote(alice, Dance);
+            Emote(carol, Dance);
             Assert.Equal(0.05f, alice.data.extraStamina, 3);
             Assert.Equal(0.05f, dancer.data.extraStamina, 3);
             Assert.Equal(0f, carol.data.extraStamina, 3);

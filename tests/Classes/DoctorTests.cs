@@ -1,24 +1,17 @@
 using System.Linq;
 using RollOfTheScout;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class DoctorTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-        private const CharacterAfflictions.STATUSTYPE Spores = CharacterAfflictions.STATUSTYPE.Spores;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Doctor with her timers far off.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             ModConfig.Doctor.PoisonReduceInterval.Value = 1000f;
             ModConfig.Doctor.NursingInterval.Value = 1000f;
             host.Run(1f);

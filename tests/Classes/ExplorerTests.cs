@@ -3,17 +3,13 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class ExplorerTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Hunger = CharacterAfflictions.STATUSTYPE.Hunger;
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         private static string[] Backpack(Character c) =>
             c.player.backpackSlot.data.TryGetDataEntry(DataEntryKey.BackpackContents, out BackpackData contents)
                 ? contents.itemSlots.Select(s => s.ToString()).ToArray()
@@ -22,10 +18,7 @@ namespace Classes
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made an Explorer with its timers far off.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             ModConfig.Explorer.HungerIntervalSeconds.Value = 1000f;
             ModConfig.Explorer.SprintIntervalSeconds.Value = 1000f;
             host.Run(1f);

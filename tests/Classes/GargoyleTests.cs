@@ -1,31 +1,18 @@
-using System.Linq;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class GargoyleTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-        private const CharacterAfflictions.STATUSTYPE Hunger = CharacterAfflictions.STATUSTYPE.Hunger;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
-
         /// <summary>Gargoyle has weight 0 and a minimum of 1, so the first scout assigned, the host's, rolls it; the others roll Pacifist (no start curse). Every Gargoyle timer is off.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist, ClassType.Gargoyle);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
+            var host = new Host().Quiet(ClassType.Gargoyle);
             Host.Group<int>(ClassType.Gargoyle, "Weight").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
             ModConfig.Gargoyle.MoveCheckIntervalSeconds.Value = 0f;
             ModConfig.Gargoyle.StatusCheckIntervalSeconds.Value = 0f;
             ModConfig.Gargoyle.LightIntervalSeconds.Value = 0f;

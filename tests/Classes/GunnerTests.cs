@@ -1,17 +1,14 @@
-using System.Linq;
 using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class GunnerTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         [Fact]
         public void Gunner_GetsACannonEachLevelAndOverTime_AndDynamiteWhenHurt()
         {

@@ -1,14 +1,12 @@
 using System.Linq;
 using RollOfTheScout;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
 
 namespace Classes
 {
     public class HamsterTests
     {
-        private const CharacterAfflictions.STATUSTYPE Weight = CharacterAfflictions.STATUSTYPE.Weight;
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-
         private static bool Sprinting(Character c) => c.refs.afflictions.HasAfflictionType(Affliction.AfflictionType.FasterBoi, out _);
 
         private static int Sprints(Host host, string nickName) => host.Log.Count(l => l.Contains("我全都要：" + nickName) && l.Contains("续发一次加速"));

@@ -1,33 +1,20 @@
 using RollOfTheScout;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class LangwangTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
-
         /// <summary>Alice is the Langwang from the start, with no berries handed out; everyone else rolls a Pacifist without a start curse.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Langwang, ClassType.Pacifist);
+            var host = new Host().Quiet(ClassType.Langwang);
             Host.Group<int>(ClassType.Langwang, "MaxPlayers").Value = 1;
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
             ModConfig.Langwang.BerryIntervalSeconds.Value = 0f;
             host.Ledger.ForceAssign(host["Alice"], ClassType.Langwang);
             return host;
-        }
-
-        /// <summary>The character eats the food; the next meal counts apart from this one.</summary>
-        private static void Eat(Host host, Character c, string food)
-        {
-            host.Spawn(food, c).Consume(c.photonView.ViewID);
-            host.Run(0.6f);
         }
 
         [Fact]
@@ -41,7 +28,7 @@ namespace Classes
             Assert.Equal("Kingberry Green", alice.player.itemSlots[0].ToString());
             Assert.True(host["Bob"].player.itemSlots[0].IsEmpty());
 
-            Eat(host, alice, "Kingberry Green");
+            host.Eat(alice, "Kingberry Green");
 
             Assert.True(Has(alice, Affliction.AfflictionType.FasterBoi));
             Assert.Equal(0.05f, Status(alice, Injury), 3);
@@ -55,15 +42,15 @@ namespace Classes
             host.Run(1f);
             Character alice = host["Alice"];
 
-            Eat(host, alice, "Kingberry Purple");
+            host.Eat(alice, "Kingberry Purple");
             Assert.True(Has(alice, Affliction.AfflictionType.InfiniteStamina));
             Assert.Equal(0f, Status(alice, Drowsy));
 
-            Eat(host, alice, "Granola Bar");
+            host.Eat(alice, "Granola Bar");
             Assert.Equal(0.3f, Status(alice, Drowsy), 3);
             Assert.Equal(0.1f, Status(alice, Injury), 3);
 
-            Eat(host, alice, "FortifiedMilk");
+            host.Eat(alice, "FortifiedMilk");
             Assert.Equal(0.6f, Status(alice, Drowsy), 3);
             Assert.Equal(0.1f, Status(alice, Injury), 3);
         }
@@ -81,7 +68,7 @@ namespace Classes
             host.Run(1f);
             Assert.Equal(0.05f, Status(alice, Drowsy), 3);
 
-            Eat(host, alice, "Kingberry Green");
+            host.Eat(alice, "Kingberry Green");
             host.Run(1.5f);
             Assert.Equal(0.05f, Status(alice, Drowsy), 3);
         }
@@ -94,10 +81,10 @@ namespace Classes
             Character bob = host["Bob"];
 
             foreach (string food in new[] { "Kingberry Green", "Kingberry Purple", "Kingberry Green", "Granola Bar", "Kingberry Green", "Kingberry Green", "Kingberry Purple" })
-                Eat(host, bob, food);
+                host.Eat(bob, food);
             Assert.Equal(ClassType.Pacifist, host.Manager.GetClassOf(bob));
 
-            Eat(host, bob, "Kingberry Green");
+            host.Eat(bob, "Kingberry Green");
             Assert.Equal(ClassType.Langwang, host.Manager.GetClassOf(bob));
             Assert.Contains("Bob quit-or-die: Pacifist → Langwang", host.Screen);
         }

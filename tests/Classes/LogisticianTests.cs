@@ -1,15 +1,13 @@
 using System.Linq;
 using RollOfTheScout;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class LogisticianTests
     {
-        private const CharacterAfflictions.STATUSTYPE Curse = CharacterAfflictions.STATUSTYPE.Curse;
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         [Fact]
         public void Logistician_StartsCursedPetrifiedAndPacked_AndRevivesWithItsCurseAndAFixedPetrify()
         {

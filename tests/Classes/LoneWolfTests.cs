@@ -2,22 +2,17 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class LoneWolfTests
     {
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a LoneWolf, with both abilities every 2 s.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             ModConfig.LoneWolf.SoloIntervalSeconds.Value = 2f;
             ModConfig.LoneWolf.NearbyDrowsyInterval.Value = 2f;
             host.Run(0.5f);

@@ -1,18 +1,12 @@
 using RollOfTheScout;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class MTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-        private const CharacterAfflictions.STATUSTYPE Thorns = CharacterAfflictions.STATUSTYPE.Thorns;
-        private const CharacterAfflictions.STATUSTYPE Hot = CharacterAfflictions.STATUSTYPE.Hot;
-        private const CharacterAfflictions.STATUSTYPE Cold = CharacterAfflictions.STATUSTYPE.Cold;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         [Fact]
         public void M_GainsExtraStaminaFromEachRiseOfASuffering_ButNotFromAFall()
         {
@@ -43,9 +37,7 @@ namespace Classes
         public void CleanDeduct_TakesStaminaFromAnMWithoutSuffering_AndToleranceEasesThem_ThornsOnlyOnTheHostsOwn()
         {
             using var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            host.Quiet();
             ModConfig.M.SufferMultiplier.Value = 0f;
             ModConfig.M.CleanDeduct.Value = 0f;
             ModConfig.M.ToleranceEnabled.Value = false;

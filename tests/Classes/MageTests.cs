@@ -3,26 +3,19 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class MageTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-        private const CharacterAfflictions.STATUSTYPE Curse = CharacterAfflictions.STATUSTYPE.Curse;
-        private const CharacterAfflictions.STATUSTYPE Petrify = CharacterAfflictions.STATUSTYPE.Petrify;
-
         private static readonly string[] Effects =
         {
             "WeightBuff", "WeightStamina", "WeightInvincible", "WeightEnlighten", "WeightCleanse", "WeightHeal", "WeightAntiGrav",
             "WeightTeleport", "WeightRevive", "WeightBlood", "WeightSacrifice", "WeightSwap", "WeightDisaster", "WeightPlague",
             "WeightCorpse", "WeightRevenant", "WeightBacklash",
         };
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
 
         /// <summary>Every effect weight 0 but those named.</summary>
         private static void Only(params string[] weights)
@@ -33,11 +26,8 @@ namespace Classes
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Mage (enabled, as the tornado patch needs, but weightless).</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist, ClassType.Mage);
+            var host = new Host().Quiet(ClassType.Mage);
             ModConfig.Mage.Weight.Value = 0;
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
             host.Run(1f);
             host.Ledger.ForceAssign(host["Alice"], ClassType.Mage);
             return host;

@@ -1,19 +1,12 @@
-using System.Linq;
 using RollOfTheScout;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class MasterChefTests
     {
-        private const CharacterAfflictions.STATUSTYPE Hunger = CharacterAfflictions.STATUSTYPE.Hunger;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-        private const CharacterAfflictions.STATUSTYPE Hot = CharacterAfflictions.STATUSTYPE.Hot;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>The character takes an item of that name in hand from its last slot and cooks it once at a fire.</summary>
         private static void Cook(Character c, string prefabName)
         {
@@ -52,9 +45,7 @@ namespace Classes
         public void MasterChef_CookingANonFood_GivesStaminaOncePerInterval_HoldingAStoveWarms_AndStovesComeOverTime()
         {
             using var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            host.Quiet();
             ModConfig.MasterChef.BreakerIntervalSeconds.Value = 5f;
             ModConfig.MasterChef.StoveIntervalSeconds.Value = 1000f;
             host.Run(1f);

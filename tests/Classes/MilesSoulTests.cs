@@ -7,32 +7,19 @@ using UnityEngine;
 using Xunit;
 using Zorro.Core;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class MilesSoulTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
-
         /// <summary>The named players are MilesSouls from the start; everyone else rolls a Pacifist without a start curse.</summary>
         private static Host Room(params string[] souls)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.MilesSoul, ClassType.Pacifist);
+            var host = new Host().Quiet(ClassType.MilesSoul);
             Host.Group<int>(ClassType.MilesSoul, "MaxPlayers").Value = souls.Length;
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
             foreach (string name in souls) host.Ledger.ForceAssign(host[name], ClassType.MilesSoul);
             return host;
-        }
-
-        /// <summary>The character picks the item up; it lands in hand.</summary>
-        private static Item Pick(Host host, Character c, string prefab)
-        {
-            host.Spawn(prefab, c).RequestPickup(c.photonView);
-            return c.data.currentItem;
         }
 
         private static void Down(Character c, Vector3 at)
@@ -50,7 +37,7 @@ namespace Classes
             Assert.Equal(0.2f, Status(me, Curse), 3);
 
             host.Spawn("Compass", me).RequestPickup(me.photonView);
-            Item gem = Pick(host, me, "Amulet_InfiniteStamina");
+            Item gem = host.Pick(me, "Amulet_InfiniteStamina");
             Assert.Equal(new[] { "Amulet_InfiniteStamina", "(empty)", "(empty)" }, me.player.itemSlots.Select(s => s.ToString()));
             Assert.Equal(0.15f, Status(me, Curse), 3);
 
@@ -94,14 +81,14 @@ namespace Classes
             ModConfig.MilesSoul.InitCurse.Value = 0.5f;
             host.Run(1f);
             Character me = host["Host"];
-            Pick(host, me, "Amulet_Healing");
-            Pick(host, me, "Amulet_Healing");
+            host.Pick(me, "Amulet_Healing");
+            host.Pick(me, "Amulet_Healing");
             Assert.Equal(0.5f, Status(me, Curse), 3);
 
             foreach (ItemSlot slot in me.player.itemSlots) slot.EmptyOut();
             me.refs.afflictions.SetStatus(Injury, 0.3f);
             me.data.SetPetrify(30);
-            foreach (string gem in new[] { "Amulet_SuperJump", "Amulet_Clone", "Amulet_InfiniteStamina" }) Pick(host, me, gem);
+            foreach (string gem in new[] { "Amulet_SuperJump", "Amulet_Clone", "Amulet_InfiniteStamina" }) host.Pick(me, gem);
             host.Run(0.5f);
 
             Assert.Equal(0.25f, Status(me, Curse), 3);
@@ -119,22 +106,22 @@ namespace Classes
             Character me = host["Host"];
             me.refs.afflictions.SetStatus(Hunger, 0.5f);
 
-            Item healing = Pick(host, me, "Amulet_Healing");
+            Item healing = host.Pick(me, "Amulet_Healing");
             healing.GetComponent<Action_HealingGem>().RunAction();
             healing.GetComponent<AmuletBase>().ToggleGem();
             Assert.Equal(0.4f, Status(me, Hunger), 3);
 
-            Pick(host, me, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>().RunAction();
+            host.Pick(me, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>().RunAction();
             Assert.Equal(0.05f, me.data.extraStamina, 3);
 
-            Item clone = Pick(host, me, "Amulet_Clone");
+            Item clone = host.Pick(me, "Amulet_Clone");
             clone.GetComponent<AmuletBase>().ToggleGem();
             Assert.Equal(0.05f, me.data.extraStamina, 3);
             clone.photonView.RPC("RPCA_Shoot", RpcTarget.All, me.Center + Vector3.forward);
             Assert.Equal(0.25f, me.data.extraStamina, 3);
             Assert.Equal(0.25f, Status(me, Hunger), 3);
 
-            Item ambition = Pick(host, me, "Amulet_InfiniteStamina");
+            Item ambition = host.Pick(me, "Amulet_InfiniteStamina");
             ambition.photonView.RPC("RPC_GemActiveChanged", RpcTarget.All, false);
             Assert.Equal(0.25f, me.data.extraStamina, 3);
             ambition.photonView.RPC("RPC_GemActiveChanged", RpcTarget.All, true);
@@ -151,7 +138,7 @@ namespace Classes
             host.Run(0.5f);
             Assert.Equal(Vector3.zero, me.Center);
 
-            Pick(host, me, "Amulet_Healing");
+            host.Pick(me, "Amulet_Healing");
             host.Run(0.5f);
             Down(carol, new Vector3(-50f, 0f, 0f));
             host.Run(0.5f);
@@ -175,7 +162,7 @@ namespace Classes
             host.Run(1f);
             Character me = host["Host"], alice = host["Alice"];
             me.data.SetPetrify(20);
-            Item healing = Pick(host, me, "Amulet_Healing");
+            Item healing = host.Pick(me, "Amulet_Healing");
             Down(alice, alice.Center);
             host.Run(0.5f);
 
@@ -185,7 +172,7 @@ namespace Classes
             Assert.Equal(20, me.data.petrifyAmount);
             Assert.Equal(0.3f, me.data.extraStamina, 3);
 
-            Action_SuperJumpAmulet jump = Pick(host, me, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>();
+            Action_SuperJumpAmulet jump = host.Pick(me, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>();
             jump.RunAction();
             host.Run(1f);
             Assert.Empty(Object.FindObjectsOfType<Scoutmaster>());
@@ -232,7 +219,7 @@ namespace Classes
             using var host = Room("Alice");
             host.Run(1f);
             Character alice = host["Alice"];
-            Action_SuperJumpAmulet jump = Pick(host, alice, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>();
+            Action_SuperJumpAmulet jump = host.Pick(alice, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>();
             host.Run(1f);
 
             Engine.RunAs(2, jump.RunAction);
@@ -259,7 +246,7 @@ namespace Classes
             Engine.RunAs(2, () => local = new GameObject("Alice's plug-in").AddComponent<MilesSoulLocal>());
             host.Run(1f);
             Character alice = host["Alice"];
-            Action_SuperJumpAmulet jump = Pick(host, alice, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>();
+            Action_SuperJumpAmulet jump = host.Pick(alice, "Amulet_SuperJump").GetComponent<Action_SuperJumpAmulet>();
             host.Run(1f);
 
             Engine.RunAs(2, jump.RunAction);

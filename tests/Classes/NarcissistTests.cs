@@ -1,21 +1,15 @@
-using System.Linq;
 using Peak.Afflictions;
 using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class NarcissistTests
     {
-        private const CharacterAfflictions.STATUSTYPE Curse = CharacterAfflictions.STATUSTYPE.Curse;
-        private const CharacterAfflictions.STATUSTYPE Petrify = CharacterAfflictions.STATUSTYPE.Petrify;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>The character sprays the sunscreen of that slot until it is used up.</summary>
         private static void UseUp(Character c, byte slot)
         {

@@ -3,25 +3,17 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class NecromancerTests
     {
-        private const CharacterAfflictions.STATUSTYPE Curse = CharacterAfflictions.STATUSTYPE.Curse;
-        private const CharacterAfflictions.STATUSTYPE Poison = CharacterAfflictions.STATUSTYPE.Poison;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Necromancer with her timers off.</summary>
         private static Host Room(params string[] nickNames)
         {
-            var host = new Host(nickNames);
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host(nickNames).Quiet();
             ModConfig.Necromancer.SkeletonStaminaIntervalSeconds.Value = 0f;
             ModConfig.Necromancer.SkeletonCurseIntervalSeconds.Value = 0f;
             ModConfig.Necromancer.AuraIntervalSeconds.Value = 0f;

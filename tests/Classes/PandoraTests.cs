@@ -3,15 +3,13 @@ using System.Linq;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class PandoraTests
     {
-        private const CharacterAfflictions.STATUSTYPE Curse = CharacterAfflictions.STATUSTYPE.Curse;
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>Who has eaten a Pandora's box since the call, as the game reports what is eaten.</summary>
         private static List<string> BoxEaters()
         {
@@ -26,10 +24,7 @@ namespace Classes
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Pandora with her timers far off.</summary>
         private static Host Room(params string[] nickNames)
         {
-            var host = new Host(nickNames);
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host(nickNames).Quiet();
             ModConfig.Pandora.BoxIntervalSeconds.Value = 1000f;
             ModConfig.Pandora.CurseIntervalSeconds.Value = 1000f;
             host.Run(1f);

@@ -3,31 +3,19 @@ using RollOfTheScout;
 using UnityEngine;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class QuTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>The named players are Qu from the start; everyone else rolls a Pacifist without a start curse.</summary>
         private static Host Room(params string[] qu)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Qu, ClassType.Pacifist);
+            var host = new Host().Quiet(ClassType.Qu);
             Host.Group<int>(ClassType.Qu, "MaxPlayers").Value = qu.Length;
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
             foreach (string name in qu) host.Ledger.ForceAssign(host[name], ClassType.Qu);
             return host;
-        }
-
-        private static Item Pick(Host host, Character c, string prefab)
-        {
-            host.Spawn(prefab, c).RequestPickup(c.photonView);
-            return c.data.currentItem;
         }
 
         [Fact]
@@ -39,13 +27,13 @@ namespace Classes
             Character alice = host["Alice"], bob = host["Bob"];
             alice.refs.afflictions.SetStatus(Hunger, 0.5f);
 
-            Pick(host, alice, "GuidebookPage");
+            host.Pick(alice, "GuidebookPage");
             Assert.Equal(new[] { "(empty)", "(empty)", "(empty)" }, Slots(alice));
             Assert.Equal(0.45f, Status(alice, Hunger), 3);
 
-            Pick(host, alice, "Berrynana Peel Yellow");
-            Pick(host, alice, "Compass");
-            Pick(host, bob, "Berrynana Peel Yellow");
+            host.Pick(alice, "Berrynana Peel Yellow");
+            host.Pick(alice, "Compass");
+            host.Pick(bob, "Berrynana Peel Yellow");
             Assert.Equal(new[] { "EarlyWorm", "Compass", "(empty)" }, Slots(alice));
             Assert.Equal(0.4f, Status(alice, Hunger), 3);
             Assert.Equal("Berrynana Peel Yellow", Slots(bob)[0]);
@@ -58,12 +46,12 @@ namespace Classes
             host.Run(1f);
             Character me = host["Host"], alice = host["Alice"];
 
-            Item worm = Pick(host, me, "EarlyWorm");
+            Item worm = host.Pick(me, "EarlyWorm");
             worm.Consume(me.photonView.ViewID);
             Assert.Equal(0.1f, Status(me, Curse), 3);
             Assert.Equal(0f, Status(me, Spores));
 
-            Pick(host, me, "EarlyWorm").FinishCastSecondary();
+            host.Pick(me, "EarlyWorm").FinishCastSecondary();
             Assert.Equal(0.15f, Status(alice, Spores), 3);
             Assert.Equal(0f, Status(alice, Curse));
             Assert.Equal(0.1f, Status(me, Curse), 3);
@@ -123,7 +111,7 @@ namespace Classes
             ModConfig.Qu.ManyQuMaxStacks.Value = 3;
             host.Run(1f);
             Character alice = host["Alice"], bob = host["Bob"];
-            for (int i = 0; i < 3; i++) Pick(host, alice, "EarlyWorm");
+            for (int i = 0; i < 3; i++) host.Pick(alice, "EarlyWorm");
 
             host.Run(1.5f);
 

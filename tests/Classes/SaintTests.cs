@@ -5,20 +5,16 @@ using RollOfTheScout;
 using UnityEngine;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class SaintTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         /// <summary>The roll makes the Host the one Saint (its minimum is one) and everyone else a Firefighter.</summary>
         private static Host Room(Action config = null)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Saint, ClassType.Firefighter);
-            ModConfig.Saint.MinPlayers.Value = 1;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
+            var host = new Host().AmongFirefighters(ClassType.Saint, 1);
             config?.Invoke();
             host.Run(1f);
             return host;

@@ -1,23 +1,16 @@
-using System.Linq;
 using RollOfTheScout;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class SavageTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         /// <summary>The roll makes the Host the one Savage (its minimum is one) and everyone else a Firefighter.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Savage, ClassType.Firefighter);
-            ModConfig.Savage.MinPlayers.Value = 1;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
+            var host = new Host().AmongFirefighters(ClassType.Savage, 1);
             host.Run(1f);
             return host;
         }

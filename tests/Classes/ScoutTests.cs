@@ -4,21 +4,17 @@ using RollOfTheScout;
 using UnityEngine;
 using Xunit;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class ScoutTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         /// <summary>The roll makes the Host the one Scout (its minimum is one) and everyone else a Firefighter.</summary>
         private static Host Room(Action config = null)
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Scout, ClassType.Firefighter);
-            ModConfig.Scout.MinPlayers.Value = 1;
+            var host = new Host().AmongFirefighters(ClassType.Scout, 1);
             ModConfig.Scout.MaxPlayers.Value = 1;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
             config?.Invoke();
             host.Run(1f);
             return host;

@@ -5,22 +5,16 @@ using UnityEngine;
 using Xunit;
 using static Affliction.AfflictionType;
 using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class StandardBearerTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
-
         /// <summary>The roll makes the Host the one StandardBearer (its minimum is one) and everyone else a Firefighter.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.StandardBearer, ClassType.Firefighter);
-            ModConfig.StandardBearer.MinPlayers.Value = 1;
-            Host.Group<int>(ClassType.Firefighter, "MaxPlayers").Value = 0;
+            var host = new Host().AmongFirefighters(ClassType.StandardBearer, 1);
             host.Run(1f);
             return host;
         }

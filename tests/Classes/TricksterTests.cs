@@ -3,18 +3,13 @@ using System.Linq;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace Classes
 {
     public class TricksterTests
     {
-        private const CharacterAfflictions.STATUSTYPE Injury = CharacterAfflictions.STATUSTYPE.Injury;
-        private const CharacterAfflictions.STATUSTYPE Drowsy = CharacterAfflictions.STATUSTYPE.Drowsy;
-
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
-        private static string[] Slots(Character c) => c.player.itemSlots.Select(s => s.ToString()).ToArray();
-
         private static void Pick(Host host, Character c, params string[] items)
         {
             foreach (string item in items) host.Spawn(item, c).RequestPickup(c.photonView);
@@ -23,10 +18,7 @@ namespace Classes
         /// <summary>Everyone rolls Pacifist (no start curse), then Alice is made a Trickster handing out lollipops, with the sugar round off.</summary>
         private static Host Room()
         {
-            var host = new Host();
-            host.OnlyClasses(ClassType.Pacifist);
-            Host.Group<int>(ClassType.Pacifist, "MaxPlayers").Value = 0;
-            ModConfig.Pacifist.InitCurseAmount.Value = 0f;
+            var host = new Host().Quiet();
             host.Run(1f);
             ModConfig.Trickster.Enabled.Value = true;
             ModConfig.Trickster.SugarIntervalSeconds.Value = 0f;

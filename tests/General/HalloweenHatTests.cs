@@ -4,6 +4,7 @@ using RollOfTheScout;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Host;
 
 namespace General
 {
@@ -11,9 +12,6 @@ namespace General
     public class HalloweenHatTests
     {
         private const int Pumpkin = 27;
-
-        private static CharacterCustomizationData Look(Character c) =>
-            GameHandler.GetService<PersistentPlayerDataService>().GetPlayerData(c.photonView.Owner).customizationData;
 
         private static void Shrug(Character c) => c.photonView.RPC("RPCA_PlayRemove", RpcTarget.All, "A_Scout_Emote_Shrug", false);
 

@@ -5,14 +5,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using S = CharacterAfflictions.STATUSTYPE;
+using static Host;
 
 namespace General
 {
     /// <summary>The host's own character (Host) is changed in place, another player's (Bob) by an RPC to its owner.</summary>
     public class HostApiTests
     {
-        private static float Status(Character c, S type) => c.refs.afflictions.GetCurrentStatus(type);
-
         private static string[] Backpack(Character c)
         {
             c.player.backpackSlot.data.TryGetDataEntry(DataEntryKey.BackpackContents, out BackpackData contents);

@@ -1,13 +1,12 @@
 using Photon.Pun;
 using RollOfTheScout;
 using Xunit;
+using static Host;
 
 namespace General
 {
     public class ReclassTests
     {
-        private static void Emote(Character c, string emote) => c.photonView.RPC("RPCA_PlayRemove", RpcTarget.All, emote, false);
-
         private static void Eat(Host host, Character c) => host.Spawn(ModConfig.General.ReclassItem.Value, c).Consume(c.photonView.ViewID);
 
         [Fact]

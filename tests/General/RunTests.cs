@@ -2,14 +2,12 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Host;
 
 namespace General
 {
     public class RunTests
     {
-        private static CharacterCustomizationData Look(Character c) =>
-            GameHandler.GetService<PersistentPlayerDataService>().GetPlayerData(c.photonView.Owner).customizationData;
-
         [Fact]
         public void EnteringTheAirport_EndsTheRun_AndTheNextLevelStartsAFreshOne()
         {

@@ -2,13 +2,12 @@ using System.Linq;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static Host;
 
 namespace General
 {
     public class StartEffectTests
     {
-        private static float Status(Character c, CharacterAfflictions.STATUSTYPE type) => c.refs.afflictions.GetCurrentStatus(type);
-
         [Fact]
         public void StartStatusesAndItems_LandOncePerPlayer()
         {

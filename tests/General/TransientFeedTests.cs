@@ -3,6 +3,7 @@ using Photon.Pun;
 using RollOfTheScout;
 using UnityEngine;
 using Xunit;
+using static Host;
 
 namespace General
 {
@@ -33,8 +34,6 @@ namespace General
                 flag = PhotonNetwork.Instantiate("CheckpointFlag", planter.Center, Quaternion.identity).GetComponent<CheckpointFlag>());
             flag.photonView.RPC("SetColor", RpcTarget.All, new Vector3(1f, 0f, 0f));
         }
-
-        private static bool Has(Character c, Affliction.AfflictionType type) => c.refs.afflictions.HasAfflictionType(type, out _);
 
         [Fact]
         public void GrantedEffects_AreFedAsSpawnedItems_ThatAreGoneASecondLater()
