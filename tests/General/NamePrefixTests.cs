@@ -46,14 +46,14 @@ namespace General
             Assert.Equal("Alice", Tag(alice));
         }
 
-        public static void OtherModsNameTag() { }
+        private static void OtherModsNameTag() { }
 
         [Fact]
         public void AnotherModRewritingTheTags_IsWarnedOfOnce_WhileThePrefixShows()
         {
             using var host = new Host();
             var otherMod = new Harmony("other.overhead.names");
-            otherMod.Patch(AccessTools.Method(typeof(UIPlayerNames), "UpdateName"), postfix: new HarmonyMethod(typeof(NamePrefixTests).GetMethod(nameof(OtherModsNameTag))));
+            otherMod.Patch(AccessTools.Method(typeof(UIPlayerNames), "UpdateName"), postfix: new HarmonyMethod(AccessTools.Method(typeof(NamePrefixTests), nameof(OtherModsNameTag))));
             try
             {
                 host.Run(6f);
