@@ -129,9 +129,10 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 // Only curse above the pre-penalty baseline counts as ours, capped at what is
                 // still owed, so curse gained from other sources since then is never removed.
                 float definitelyOwned = Mathf.Clamp(current - revert.CurseBefore, 0f, remaining);
-                // Rounds down to whole increments. If 2.7 increments are owned, 2 are removed now
-                // and the rest waits for a later check.
-                float step = Mathf.Floor(definitelyOwned / StatusIncrement) * StatusIncrement;
+                // Rounds down to whole increments, with the completion check's half increment of
+                // slack for float drift. If 2.4 increments are owned, 2 are removed now and the rest
+                // waits for a later check.
+                float step = Mathf.Floor(definitelyOwned / StatusIncrement + 0.5f) * StatusIncrement;
                 if (step >= StatusIncrement)
                 {
                     HostApi.ApplyStatus(target, CharacterAfflictions.STATUSTYPE.Curse, -step);

@@ -141,7 +141,7 @@ namespace Classes
         public void Morale_TheLeadersDeathPenalisesTheLiving_HerRevivalTakesBackOnlyThePenalty_AndSheInheritsHerCappedStatuses()
         {
             using var host = Room();
-            Character alice = host["Alice"], bob = host["Bob"];
+            Character alice = host["Alice"], bob = host["Bob"], carol = host["Carol"];
             ModConfig.Leader.MoraleCurseAmount.Value = 0.1f;
             ModConfig.Leader.MoraleExtraStamina.Value = 0.3f;
             ModConfig.Leader.MoralePetrifyAmount.Value = 0.1f;
@@ -149,12 +149,13 @@ namespace Classes
             alice.refs.afflictions.AddStatus(Curse, 0.3f);
             alice.data.SetPetrify(60);
             bob.refs.afflictions.AddStatus(Curse, 0.2f);
+            carol.refs.afflictions.AddStatus(Curse, 0.3f);
 
             alice.RPCA_Die();
             host.Run(1f);
-            foreach (Character c in new[] { host["Host"], bob, host["Carol"] })
+            foreach (Character c in new[] { host["Host"], bob, carol })
             {
-                Assert.Equal(c == bob ? 0.3f : 0.1f, Status(c, Curse), 3);
+                Assert.Equal(c == bob ? 0.3f : c == carol ? 0.4f : 0.1f, Status(c, Curse), 3);
                 Assert.Equal(10, c.data.petrifyAmount);
                 Assert.Equal(0.3f, c.data.extraStamina, 3);
                 Assert.True(c.refs.afflictions.HasAfflictionType(Affliction.AfflictionType.FasterBoi, out _));
@@ -164,8 +165,11 @@ namespace Classes
             bob.refs.afflictions.SubtractStatus(Curse, 0.25f);
             alice.ReviveCharacter(false);
             host.Run(2f);
-            Assert.Equal(0f, Status(host["Carol"], Curse));
+            Assert.Equal(0f, Status(host["Host"], Curse));
             Assert.Equal(0.05f, Status(bob, Curse), 3);
+            // What is owed comes back whole though 0.4f - 0.3f is a little under 0.1f, and the revert is done.
+            Assert.Equal(0.3f, Status(carol, Curse), 3);
+            Assert.Contains(host.Log, l => l.Contains("士气回退完成：Carol"));
             Assert.Equal(0, bob.data.petrifyAmount);
             Assert.Equal(0.3f, Status(alice, Curse), 3);
             Assert.Equal(40, alice.data.petrifyAmount);
