@@ -47,13 +47,13 @@ namespace RollOfTheScout
             if (character == null || string.IsNullOrEmpty(gemName)) return;
             if (_ledger.GetClass(character) != ClassType.MilesSoul) return;
             if (!MilesGemItems.Contains(gemName)) return;
-            _milesGemPicked.Add(gemName);
+            bool firstInRoom = _milesGemPicked.Add(gemName);
             string id = _ledger.IdOf(character);
             HashSet<string> set;
             // With no ledger id, the room-wide set stands in for per-player tracking.
             if (string.IsNullOrEmpty(id)) set = null;
             else if (!_milesGemsByPlayer.TryGetValue(id, out set)) { set = new HashSet<string>(); _milesGemsByPlayer[id] = set; }
-            bool first = set != null ? set.Add(gemName) : _milesGemPicked.Count > 0;
+            bool first = set != null ? set.Add(gemName) : firstInRoom;
             if (!first) return;
             float cost = GemFirstPickCurse(gemName);
             if (cost > 0f) ReduceMilesCurse(character, cost, "\u5c01\u5370\u4e4b\u529b\u00b7" + gemName + "\u9996\u62fe");

@@ -349,8 +349,8 @@ namespace RollOfTheScout
 			{
 				HostApi.RemoveBackpack(target);
 			}
-			// The undo applies the negated amount. For example, a Doctor copy of -0.05 Injury is
-			// undone with +0.05.
+			// The undo applies the negated amount. A lowering copy records only what it could take
+			// away: a Doctor copy on 0.03 Injury records -0.03 and is undone with +0.03.
 			if (rec.Status1 != null)
 			{
 				HostApi.ApplyStatus(target, rec.Status1.Value, -rec.Status1Amount);
@@ -620,7 +620,7 @@ namespace RollOfTheScout
 				return;
 			case ClassType.Doctor:
 				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Injury);
-				rec.Status1Amount = -0.05f;
+				rec.Status1Amount = -Mathf.Min(0.05f, HostApi.GetStatus(p, rec.Status1.Value));
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
 				return;
 			case ClassType.Assassin:
@@ -650,9 +650,9 @@ namespace RollOfTheScout
 				return;
 			case ClassType.Scout:
 				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Injury);
-				rec.Status1Amount = -0.025f;
+				rec.Status1Amount = -Mathf.Min(0.025f, HostApi.GetStatus(p, rec.Status1.Value));
 				rec.Status2 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Hunger);
-				rec.Status2Amount = -0.025f;
+				rec.Status2Amount = -Mathf.Min(0.025f, HostApi.GetStatus(p, rec.Status2.Value));
 				HostApi.ApplyStatusPair(p, rec.Status1.Value, rec.Status1Amount, rec.Status2.Value, rec.Status2Amount);
 				return;
 			case ClassType.StandardBearer:
@@ -669,7 +669,7 @@ namespace RollOfTheScout
 				return;
 			case ClassType.Saint:
 				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Hunger);
-				rec.Status1Amount = -1f;
+				rec.Status1Amount = -Mathf.Min(1f, HostApi.GetStatus(p, rec.Status1.Value));
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
 				return;
 			case ClassType.Mage:
@@ -738,9 +738,9 @@ namespace RollOfTheScout
 				return;
 			case ClassType.Astronaut:
 				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Hot);
-				rec.Status1Amount = -0.05f;
+				rec.Status1Amount = -Mathf.Min(0.05f, HostApi.GetStatus(p, rec.Status1.Value));
 				rec.Status2 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Cold);
-				rec.Status2Amount = -0.05f;
+				rec.Status2Amount = -Mathf.Min(0.05f, HostApi.GetStatus(p, rec.Status2.Value));
 				HostApi.ApplyStatusPair(p, rec.Status1.Value, rec.Status1Amount, rec.Status2.Value, rec.Status2Amount);
 				return;
 			case ClassType.Langwang:

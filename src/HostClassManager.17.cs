@@ -154,11 +154,14 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
     private float _lastNewLevelTime = -999f;
     private readonly HashSet<string> _levelGranted = new();
     private readonly Dictionary<string, int> _levelGrantAttempts = new();
+    /// <summary>How many items of an unfinished grant are already given, by id, so a retry gives only the rest.</summary>
+    private readonly Dictionary<string, int> _levelGrantGiven = new();
     private readonly HashSet<string> _initialApplied = new();
     private readonly HashSet<string> _initialStatusDone = new();
     private readonly HashSet<string> _joinSouls = new();
     private readonly Dictionary<string, float> _joinSoulAliveSince = new();
     private readonly Dictionary<string, int> _initialAttempts = new();
+    private readonly Dictionary<string, int> _initialGrantGiven = new();
     private readonly Dictionary<string, List<string>> _initialGrantPlan = new();
     private readonly List<string> _toasts = new();
     private readonly List<float> _toastExpiries = new();

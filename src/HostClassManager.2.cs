@@ -310,6 +310,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             _pendingNewLevel = false;
             _levelGranted.Clear();
             _levelGrantAttempts.Clear();
+            _levelGrantGiven.Clear();
             // 新关卡：清空待皓化身状态，下一轮重新套用。
             _avatarApplied.Clear();
             _avatarNextCheck.Clear();
@@ -424,11 +425,13 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
         _initialCurse.Clear();
         _levelGranted.Clear();
         _levelGrantAttempts.Clear();
+        _levelGrantGiven.Clear();
         _initialApplied.Clear();
         _initialStatusDone.Clear();
         _joinSouls.Clear();
         _joinSoulAliveSince.Clear();
         _initialAttempts.Clear();
+        _initialGrantGiven.Clear();
         _initialGrantPlan.Clear();
         _magePending.Clear();
         _mageContinuous.Clear();
@@ -615,11 +618,13 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
         _initialCurse.Clear();
         _levelGranted.Clear();
         _levelGrantAttempts.Clear();
+        _levelGrantGiven.Clear();
         _initialApplied.Clear();
         _initialStatusDone.Clear();
         _joinSouls.Clear();
         _joinSoulAliveSince.Clear();
         _initialAttempts.Clear();
+        _initialGrantGiven.Clear();
         _initialGrantPlan.Clear();
         _magePending.Clear();
         _mageContinuous.Clear();
@@ -925,11 +930,14 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 _initialGrantPlan[soul] = plan;
             }
 
-            int granted = 0;
-            foreach (var name in plan)
+            // Items given are moved to the front of the stored plan and counted, so a retry gives
+            // only the rest.
+            _initialGrantGiven.TryGetValue(soul, out int granted);
+            for (int i = granted; i < plan.Count; i++)
             {
-                if (HostApi.GiveItem(c, name, out _))
+                if (HostApi.GiveItem(c, plan[i], out _))
                 {
+                    (plan[granted], plan[i]) = (plan[i], plan[granted]);
                     granted++;
                 }
             }
@@ -938,6 +946,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             {
                 _initialApplied.Add(soul);
                 _initialAttempts.Remove(soul);
+                _initialGrantGiven.Remove(soul);
                 _initialGrantPlan.Remove(soul);
                 Plugin.Log.LogInfo($"[RollOfTheScout] 备战充分：{Nick(c)} 开局获得 {string.Join("、", plan)}。");
                 continue;
@@ -946,6 +955,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             // After 5 failed frames the soul is given up on for the rest of the run. Only the
             // first failure is logged.
             _initialAttempts[soul] = tries + 1;
+            _initialGrantGiven[soul] = granted;
             if (tries == 0)
             {
                 Plugin.Log.LogWarning($"[RollOfTheScout] 备战充分：{Nick(c)} 物品发放失败，将在后续帧重试（已发 {granted}/{plan.Count}）。");
@@ -1007,28 +1017,31 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 _initialGrantPlan[soul] = plan;
             }
 
-            int granted = 0;
-            foreach (var name in plan)
+            _initialGrantGiven.TryGetValue(soul, out int granted);
+            for (int i = granted; i < plan.Count; i++)
             {
                 // Unlike the Logistician grant, this goes through GiveItemToInventorySlots.
-                if (HostApi.GiveItemToInventorySlots(c, name, out _))
+                if (HostApi.GiveItemToInventorySlots(c, plan[i], out _))
                 {
+                    (plan[granted], plan[i]) = (plan[i], plan[granted]);
                     granted++;
                 }
             }
 
-            // The same retry rule as the Logistician grant applies: up to 5 failed frames, with a
-            // warning only on the first.
+            // The same retry rule as the Logistician grant applies: only the rest is given again,
+            // up to 5 failed frames, with a warning only on the first.
             if (granted >= plan.Count)
             {
                 _initialApplied.Add(soul);
                 _initialAttempts.Remove(soul);
+                _initialGrantGiven.Remove(soul);
                 _initialGrantPlan.Remove(soul);
                 Plugin.Log.LogInfo($"[RollOfTheScout] 刺杀：{Nick(c)} 开局获得 {string.Join("、", ItemCounts(plan))}。");
                 continue;
             }
 
             _initialAttempts[soul] = tries + 1;
+            _initialGrantGiven[soul] = granted;
             if (tries == 0)
             {
                 Plugin.Log.LogWarning($"[RollOfTheScout] 刺杀：{Nick(c)} 初始物品发放失败，将在后续帧重试（已发 {granted}/{plan.Count}）。");

@@ -74,10 +74,9 @@ namespace RollOfTheScout
                 // After five failed passes this method no longer tries this character. Only
                 // success removes the counter here.
                 if (attempts >= 5) continue;
-                int given = 0;
-                // given counts only the successes in this pass. A retry calls EquipBackpack n
-                // times again from zero.
-                for (int i = 0; i < n; i++)
+                // given carries the successes of earlier passes, so a retry equips only the rest.
+                _initialGrantGiven.TryGetValue(id, out int given);
+                for (int i = given; i < n; i++)
                 {
                     if (HostApi.EquipBackpack(character, new List<string>())) given++;
                 }
@@ -85,11 +84,13 @@ namespace RollOfTheScout
                 {
                     _initialApplied.Add(id);
                     _initialAttempts.Remove(id);
+                    _initialGrantGiven.Remove(id);
                     Plugin.Log.LogInfo("[RollOfTheScout] 我全都要：" + Nick(character) + " 开局装备了 " + n + " 个背包。");
                 }
                 else
                 {
                     _initialAttempts[id] = attempts + 1;
+                    _initialGrantGiven[id] = given;
                     if (attempts == 0)
                         Plugin.Log.LogWarning("[RollOfTheScout] 我全都要：" + Nick(character) + " 背包发放失败，将在后续帧重试（已发 " + given + "/" + n + "）。");
                 }
@@ -280,11 +281,11 @@ namespace RollOfTheScout
                 _levelGrantAttempts.TryGetValue(id, out int attempts);
                 if (attempts >= 5) continue;
 
-                int given = 0;
-                for (int i = 0; i < n; i++)
+                _levelGrantGiven.TryGetValue(id, out int given);
+                for (int i = given; i < n; i++)
                 {
-                    // The loop stops at the first failed give, and given counts only the
-                    // consecutive successes of this pass.
+                    // The loop stops at the first failed give, and given carries the successes of
+                    // earlier passes, so a retry gives only the rest.
                     if (!HostApi.GiveItemToInventorySlots(character, "ScoutCannonItem", out _)) break;
                     given++;
                 }
@@ -293,11 +294,13 @@ namespace RollOfTheScout
                 {
                     _levelGranted.Add(id);
                     _levelGrantAttempts.Remove(id);
+                    _levelGrantGiven.Remove(id);
                     Plugin.Log.LogInfo("[RollOfTheScout] 开炮：" + Nick(character) + " 本层获得 " + n + " 个童子军大炮 " + "ScoutCannonItem" + "。");
                 }
                 else
                 {
                     _levelGrantAttempts[id] = attempts + 1;
+                    _levelGrantGiven[id] = given;
                     if (attempts == 0)
                     {
                         Plugin.Log.LogWarning("[RollOfTheScout] 开炮：" + Nick(character) + " 童子军大炮发放失败（物品栏无空位？），将在后续帧重试。");

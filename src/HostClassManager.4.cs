@@ -470,8 +470,9 @@ namespace RollOfTheScout
                 int attempts;
                 _levelGrantAttempts.TryGetValue(id, out attempts);
                 if (attempts >= 5) continue;
-                int given = 0;
-                for (int i = 0; i < want; i++)
+                // given carries the successes of earlier passes, so a retry gives only the rest.
+                _levelGrantGiven.TryGetValue(id, out int given);
+                for (int i = given; i < want; i++)
                 {
                     if (HostApi.GiveItemToInventorySlots(c, "BookOfBones", out _)) { given++; continue; }
                     // 物品栏已满时脚下生成兜底
@@ -485,11 +486,13 @@ namespace RollOfTheScout
                 {
                     _levelGranted.Add(id);
                     _levelGrantAttempts.Remove(id);
+                    _levelGrantGiven.Remove(id);
                     Plugin.Log.LogInfo(string.Format("[RollOfTheScout] 骸骨：{0} 本层获得 {1} 本骸骨之书。", Nick(c), want));
                 }
                 else
                 {
                     _levelGrantAttempts[id] = attempts + 1;
+                    _levelGrantGiven[id] = given;
                     if (attempts == 0) Plugin.Log.LogWarning(string.Format("[RollOfTheScout] 骸骨：{0} 骸骨之书发放失败，将在后续帧重试（已发 {1}/{2}）。", Nick(c), given, want));
                 }
             }
@@ -511,8 +514,9 @@ namespace RollOfTheScout
                 int attempts;
                 _levelGrantAttempts.TryGetValue(id, out attempts);
                 if (attempts >= 5) continue;
-                int given = 0;
-                for (int i = 0; i < want; i++)
+                // given carries the successes of earlier passes, so a retry gives only the rest.
+                _levelGrantGiven.TryGetValue(id, out int given);
+                for (int i = given; i < want; i++)
                 {
                     if (HostApi.GiveItemToInventorySlots(c, "Flag_Plantable_Checkpoint", out _)) { given++; continue; }
                     if (HostApi.SpawnItemAtFeet(c, "Flag_Plantable_Checkpoint") != null)
@@ -525,11 +529,13 @@ namespace RollOfTheScout
                 {
                     _levelGranted.Add(id);
                     _levelGrantAttempts.Remove(id);
+                    _levelGrantGiven.Remove(id);
                     Plugin.Log.LogInfo(string.Format("[RollOfTheScout] 执旗：{0} 本层获得 {1} 个检查点旗标。", Nick(c), want));
                 }
                 else
                 {
                     _levelGrantAttempts[id] = attempts + 1;
+                    _levelGrantGiven[id] = given;
                     if (attempts == 0) Plugin.Log.LogWarning(string.Format("[RollOfTheScout] 执旗：{0} 检查点旗标发放失败，将在后续帧重试（已发 {1}/{2}）。", Nick(c), given, want));
                 }
             }

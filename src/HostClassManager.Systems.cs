@@ -744,7 +744,7 @@ public sealed partial class HostClassManager
                 // Current only replaces the recorded baseline when it is more than 0.0125 above
                 // it, so small drift keeps the record. Example: record 0.2, current 0.21, +0.1
                 // records 0.3; current 0.25 records 0.35.
-                if (!_milesCurseRecord.TryGetValue(playerId, out var baseline) || current > baseline + 0.0125f)
+                if (string.IsNullOrEmpty(playerId) || !_milesCurseRecord.TryGetValue(playerId, out var baseline) || current > baseline + 0.0125f)
                 {
                     baseline = current;
                 }

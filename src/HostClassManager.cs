@@ -540,9 +540,11 @@ namespace RollOfTheScout
             // assignment.
             _initialApplied.Remove(id);
             _initialAttempts.Remove(id);
+            _initialGrantGiven.Remove(id);
             _initialGrantPlan.Remove(id);
             _levelGranted.Remove(id);
             _levelGrantAttempts.Remove(id);
+            _levelGrantGiven.Remove(id);
             _initialStatusDone.Remove(id);
             _chaosStates.Remove(id);
             _gargoyleStates.Remove(id);

@@ -112,13 +112,13 @@ public sealed partial class HostClassManager
             int tries = _initialAttempts.TryGetValue(id, out var t) ? t : 0;
             // After 5 polls that fell short, this character is no longer attempted.
             if (tries >= 5) continue;
-            int granted = 0;
-            for (int i = 0; i < perCook; i++)
+            _initialGrantGiven.TryGetValue(id, out int granted);
+            for (int i = granted; i < perCook; i++)
                 if (GrantStove(c, "自带厨具")) granted++;
             // Only a complete grant finishes. A partial one counts as a failed try, and the next
-            // poll runs the full loop again.
-            if (granted >= perCook) { _initialApplied.Add(id); _initialAttempts.Remove(id); }
-            else _initialAttempts[id] = tries + 1;
+            // poll gives only the stoves still missing.
+            if (granted >= perCook) { _initialApplied.Add(id); _initialAttempts.Remove(id); _initialGrantGiven.Remove(id); }
+            else { _initialAttempts[id] = tries + 1; _initialGrantGiven[id] = granted; }
         }
     }
 
@@ -140,18 +140,20 @@ public sealed partial class HostClassManager
             if (!HostApi.IsInventoryReady(c)) continue;
             int tries = _levelGrantAttempts.TryGetValue(id, out var t) ? t : 0;
             if (tries >= 5) continue;
-            int granted = 0;
-            for (int i = 0; i < perCook; i++)
+            _levelGrantGiven.TryGetValue(id, out int granted);
+            for (int i = granted; i < perCook; i++)
                 if (GrantStove(c, "后勤保障")) granted++;
             if (granted >= perCook)
             {
                 _levelGranted.Add(id);
                 _levelGrantAttempts.Remove(id);
+                _levelGrantGiven.Remove(id);
                 Plugin.Log.LogInfo($"[RollOfTheScout] 后勤保障：{Nick(c)} 本层获得 {perCook} 个便携烤炉。");
             }
             else
             {
                 _levelGrantAttempts[id] = tries + 1;
+                _levelGrantGiven[id] = granted;
                 // The warning is logged only on the first failure so repeated polls don't flood
                 // the log.
                 if (tries == 0)

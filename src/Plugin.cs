@@ -60,6 +60,10 @@ namespace RollOfTheScout
                 // in place.
                 var backupPath = path + ".old-" + DateTime.Now.ToString("yyyyMMdd-HHmmss");
                 File.Move(path, backupPath);
+                // The config object read the old file when it was made; reloading it from an empty
+                // file drops those values, so binding takes the defaults.
+                File.WriteAllText(path, string.Empty);
+                config.Reload();
                 // The revision is written only after the move succeeds. If the move fails, the old
                 // revision stays, and the check runs again on the next start.
                 File.WriteAllText(revisionPath, ConfigRevision);
@@ -78,7 +82,8 @@ namespace RollOfTheScout
         {
             Log = Logger;
             // Must run after Log is set, since it logs, and before ModConfig.Initialize binds the
-            // settings, so the outdated file is moved aside before any entry is read from it.
+            // settings, so the outdated file is moved aside and its values dropped before any entry
+            // is bound.
             ResetOutdatedConfig(Config);
             ModConfig.Initialize(Config);
 

@@ -32,9 +32,11 @@ namespace BepInEx.Configuration
         private readonly Dictionary<(string, string), object> _bound = new();
         private Dictionary<(string, string), string> _saved;
 
+        /// <summary>As the loader's does, the file is read when the config object is made.</summary>
         public ConfigFile(string configPath)
         {
             ConfigFilePath = configPath;
+            Reload();
         }
 
         public string ConfigFilePath { get; }
@@ -43,8 +45,6 @@ namespace BepInEx.Configuration
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
             if (_bound.TryGetValue((section, key), out object known)) return (ConfigEntry<T>)known;
-            // The file is read when the first entry is bound, so whatever happened to it before then counts.
-            _saved ??= Read(ConfigFilePath);
             T value = defaultValue;
             if (_saved.TryGetValue((section, key), out string text))
             {
@@ -55,6 +55,9 @@ namespace BepInEx.Configuration
             _entries.Add((section, key, () => Format(entry.Value), description, Format(defaultValue), typeof(T)));
             return entry;
         }
+
+        /// <summary>Reads the file again: entries bound from now on take its values.</summary>
+        public void Reload() => _saved = Read(ConfigFilePath);
 
         /// <summary>Writes every bound entry: per section "[Section]", the description as "## " lines, then "Key = Value".</summary>
         public void Save()

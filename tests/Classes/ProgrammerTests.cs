@@ -98,6 +98,14 @@ namespace Classes
             host.Run(2f);
             Assert.Equal(new[] { "(empty)", "(empty)", "(empty)" }, Slots(alice));
 
+            // A copy that lowers statuses already at zero has nothing to give back at its undo.
+            host.Ledger.ForceAssign(bob, ClassType.Scout);
+            host.Run(2f);
+            host.Ledger.ForceAssign(bob, ClassType.Pacifist);
+            host.Run(2f);
+            Assert.Equal(0f, Status(alice, Injury));
+            Assert.Equal(0f, Status(alice, Hunger));
+
             host.Ledger.ForceAssign(bob, ClassType.Assassin);
             host.Spawn("Bugfix", alice).RequestPickup(alice.photonView);
             host.Run(2f);
