@@ -6,7 +6,7 @@ namespace RollOfTheScout
     public sealed partial class HostClassManager
     {
         // ──────────────────────────────────────────────
-        //  技能 4（文档 3.3.4）：顶级玩家（开局强制发）
+        //  顶级玩家（开局强制发）
         // ──────────────────────────────────────────────
 
         private void EnsureChallengerItems(List<Character> characters)
@@ -55,7 +55,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 2（文档 3.3.2）：我全都要（开局背包）
+        //  我全都要（开局背包）
         // ──────────────────────────────────────────────
 
         private void EnsureHamsterBackpack(List<Character> characters)
@@ -98,7 +98,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 5（文档 3.3.5）：童子军行李（开局背包 + 随机物品）
+        //  童子军行李（开局背包 + 随机物品）
         // ──────────────────────────────────────────────
 
         private void EnsureScoutLuggage(List<Character> characters)
@@ -152,7 +152,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 8（文档 3.3.8）：化妆盒（本层防晒喷雾）
+        //  化妆盒（本层防晒喷雾）
         // ──────────────────────────────────────────────
 
         private void GrantNarcissistSunscreens(List<Character> characters)
@@ -193,7 +193,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 10（文档 3.3.10）：独行长路（独处加成 + 附近困倦）
+        //  独行长路（独处加成 + 附近困倦）
         // ──────────────────────────────────────────────
 
         private void TickLoneWolf(List<Character> characters)
@@ -262,7 +262,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 6（文档 3.3.6）：开炮（本层发放大炮）
+        //  开炮（本层发放大炮）
         // ──────────────────────────────────────────────
 
         private void GrantGunnerCannons(List<Character> characters)
@@ -310,7 +310,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 6（文档 3.3.6）：定时开炮
+        //  定时开炮
         // ──────────────────────────────────────────────
 
         private void TickGunnerCannon(List<Character> characters)
@@ -341,7 +341,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 6（文档 3.3.6）：炸膛枪（受伤检测，每帧轮询快照）
+        //  炸膛枪（受伤检测，每帧轮询快照）
         // ──────────────────────────────────────────────
 
         private void PollGunnerInjury(List<Character> characters)
@@ -383,7 +383,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 11（文档 3.3.11）：乐队成员（计数 + 周期 + 转职）
+        //  乐队成员（计数 + 周期 + 转职）
         // ──────────────────────────────────────────────
 
         private void TickBand(List<Character> characters)
@@ -588,7 +588,7 @@ namespace RollOfTheScout
         }
 
         // ──────────────────────────────────────────────
-        //  技能 11（文档 3.3.11）：使用时效果
+        //  使用时效果
         // ──────────────────────────────────────────────
 
         public void OnBandBlowStarted(Character character, string itemName)
