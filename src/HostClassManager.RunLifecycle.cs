@@ -79,13 +79,13 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             // goes through.
             if (!Mathf.Approximately(curse, 0f))
             {
-                HostApi.ApplyStatus(leader, (CharacterAfflictions.STATUSTYPE)5, curse);
+                HostApi.ApplyStatus(leader, CharacterAfflictions.STATUSTYPE.Curse, curse);
             }
 
             // Petrify is only ever added here, never passed as zero or below.
             if (petrify > 0f)
             {
-                HostApi.ApplyStatus(leader, (CharacterAfflictions.STATUSTYPE)13, petrify);
+                HostApi.ApplyStatus(leader, CharacterAfflictions.STATUSTYPE.Petrify, petrify);
             }
 
             Plugin.Log.LogInfo($"[RollOfTheScout] 圣洁：死亡 {deadCount} 人 / 存活 {aliveCount} 人（{(includeLeader ? "含" : "不含")}领袖） → " +
@@ -166,7 +166,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
         }
 
         // 8 秒内连续进入场景只算一关。
-        if (Time.time - _lastNewLevelTime < 8f)
+        if (Time.time - _lastNewLevelTime < NewLevelCooldown)
         {
             return;
         }
@@ -272,7 +272,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 
         if (Time.time >= _nextMilesPruneTime)
         {
-            _nextMilesPruneTime = Time.time + 5f;
+            _nextMilesPruneTime = Time.time + MilesLocalPruneInterval;
             PruneMilesLocalClients();
         }
 
@@ -788,7 +788,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 continue;
             }
 
-            if (Time.time - since < 2f)
+            if (Time.time - since < JoinSoulSettleSeconds)
             {
                 continue;
             }
@@ -912,7 +912,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             // _initialAttempts, _initialGrantPlan and _initialApplied are shared with
             // EnsureAssassinItems and keyed by soul.
             _initialAttempts.TryGetValue(soul, out int tries);
-            if (tries >= 5)
+            if (tries >= MaxGrantAttempts)
             {
                 // 多次发放失败 → 放弃，别卡死整局。
                 continue;
@@ -992,7 +992,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             }
 
             _initialAttempts.TryGetValue(soul, out int tries);
-            if (tries >= 5)
+            if (tries >= MaxGrantAttempts)
             {
                 continue;
             }

@@ -73,7 +73,7 @@ namespace RollOfTheScout
                 _initialAttempts.TryGetValue(id, out int attempts);
                 // After five failed passes this method no longer tries this character. Only
                 // success removes the counter here.
-                if (attempts >= 5) continue;
+                if (attempts >= MaxGrantAttempts) continue;
                 // given carries the successes of earlier passes, so a retry equips only the rest.
                 _initialGrantGiven.TryGetValue(id, out int given);
                 for (int i = given; i < n; i++)
@@ -116,7 +116,7 @@ namespace RollOfTheScout
                 if (_initialApplied.Contains(id)) continue;
                 if (IsDead(character)) continue;
                 _initialAttempts.TryGetValue(id, out int attempts);
-                if (attempts >= 5) continue;
+                if (attempts >= MaxGrantAttempts) continue;
                 // Items are picked again on each attempt, so a retry can carry a different set.
                 // PickUnique may return fewer than count when the pool is short.
                 List<string> items = WeightedPicker.PickUnique(pool, count);
@@ -175,7 +175,7 @@ namespace RollOfTheScout
                 // attempts.
                 if (!HostApi.IsInventoryReady(character)) continue;
                 _levelGrantAttempts.TryGetValue(id, out int attempts);
-                if (attempts >= 5) continue;
+                if (attempts >= MaxGrantAttempts) continue;
                 List<string> prefabs = new List<string>();
                 for (int i = 0; i < n; i++) prefabs.Add(prefab);
                 if (HostApi.ForceGiveItemsToInventorySlots(character, prefabs))
@@ -279,7 +279,7 @@ namespace RollOfTheScout
                 if (IsDead(character)) continue;
                 if (!HostApi.IsInventoryReady(character)) continue; // 背包未就绪时等下一轮
                 _levelGrantAttempts.TryGetValue(id, out int attempts);
-                if (attempts >= 5) continue;
+                if (attempts >= MaxGrantAttempts) continue;
 
                 _levelGrantGiven.TryGetValue(id, out int given);
                 for (int i = given; i < n; i++)
@@ -700,7 +700,7 @@ namespace RollOfTheScout
                 // OnNarcissistSunscreenConsumed also routes here. Without an id there is no guard,
                 // and every call applies.
                 if (_narcissistSunscreenGuardUntil.TryGetValue(id, out float guard) && Time.time < guard) return;
-                _narcissistSunscreenGuardUntil[id] = Time.time + 1.5f;
+                _narcissistSunscreenGuardUntil[id] = Time.time + NarcissistSunscreenDedupWindow;
             }
             float refined = ModConfig.Narcissist.RefinedStamina.Value;
             if (refined != 0f) HostApi.BoostExtraStamina(character, refined);

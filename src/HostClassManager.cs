@@ -629,18 +629,18 @@ namespace RollOfTheScout
 
             try
             {
-                // Flag 2 always counts as forbidden. The blacklist above is checked first, so a
-                // listed prefab is never forbidden whatever its tags.
-                if (item.itemTags.HasFlag((Item.ItemTags)2))
+                // PackagedFood always counts as forbidden. The blacklist above is checked first, so
+                // a listed prefab is never forbidden whatever its tags.
+                if (item.itemTags.HasFlag(Item.ItemTags.PackagedFood))
                     return true;
-                // With CookedNaturalFoodTriggers off, only items carrying flag 32 go on to the
-                // cooked check. With it on, every item does.
-                if (!ModConfig.Savage.CookedNaturalFoodTriggers.Value && !item.itemTags.HasFlag((Item.ItemTags)32))
+                // With CookedNaturalFoodTriggers off, only items carrying GourmandRequirement go on
+                // to the cooked check. With it on, every item does.
+                if (!ModConfig.Savage.CookedNaturalFoodTriggers.Value && !item.itemTags.HasFlag(Item.ItemTags.GourmandRequirement))
                     return false;
 
-                // The item is forbidden once the integer data under key 1 is at least 1. A missing
+                // The item is forbidden once its CookedAmount data is at least 1. A missing
                 // entry or a value of 0 is not forbidden.
-                IntItemData cooked = item.GetData<IntItemData>((DataEntryKey)1);
+                IntItemData cooked = item.GetData<IntItemData>(DataEntryKey.CookedAmount);
                 if (cooked != null && cooked.Value >= 1)
                     return true;
             }
