@@ -285,8 +285,8 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             startOutputs = new List<Character>(characters.Count);
             foreach (var c in characters)
             {
-                var cSoul = _ledger.IdOf(c);
-                if (string.IsNullOrEmpty(cSoul) || !_joinSouls.Contains(cSoul))
+                var soul = _ledger.IdOf(c);
+                if (string.IsNullOrEmpty(soul) || !_joinSouls.Contains(soul))
                 {
                     startOutputs.Add(c);
                 }

@@ -61,8 +61,8 @@ namespace RollOfTheScout
         private void EnsureHamsterBackpack(List<Character> characters)
         {
             if (!_ledger.HasClassInRoom(ClassType.Hamster)) return;
-            int n = Mathf.Max(0, ModConfig.Hamster.InitialBackpacks.Value);
-            if (n == 0) return;
+            int count = Mathf.Max(0, ModConfig.Hamster.InitialBackpacks.Value);
+            if (count == 0) return;
             foreach (Character character in characters)
             {
                 if (_ledger.GetClass(character) != ClassType.Hamster) continue;
@@ -76,23 +76,23 @@ namespace RollOfTheScout
                 if (attempts >= MaxGrantAttempts) continue;
                 // given carries the successes of earlier passes, so a retry equips only the rest.
                 _initialGrantGiven.TryGetValue(id, out int given);
-                for (int i = given; i < n; i++)
+                for (int i = given; i < count; i++)
                 {
                     if (HostApi.EquipBackpack(character, new List<string>())) given++;
                 }
-                if (given >= n)
+                if (given >= count)
                 {
                     _initialApplied.Add(id);
                     _initialAttempts.Remove(id);
                     _initialGrantGiven.Remove(id);
-                    Plugin.Log.LogInfo("[RollOfTheScout] 我全都要：" + Nick(character) + " 开局装备了 " + n + " 个背包。");
+                    Plugin.Log.LogInfo("[RollOfTheScout] 我全都要：" + Nick(character) + " 开局装备了 " + count + " 个背包。");
                 }
                 else
                 {
                     _initialAttempts[id] = attempts + 1;
                     _initialGrantGiven[id] = given;
                     if (attempts == 0)
-                        Plugin.Log.LogWarning("[RollOfTheScout] 我全都要：" + Nick(character) + " 背包发放失败，将在后续帧重试（已发 " + given + "/" + n + "）。");
+                        Plugin.Log.LogWarning("[RollOfTheScout] 我全都要：" + Nick(character) + " 背包发放失败，将在后续帧重试（已发 " + given + "/" + count + "）。");
                 }
             }
         }
@@ -158,9 +158,9 @@ namespace RollOfTheScout
         private void GrantNarcissistSunscreens(List<Character> characters)
         {
             if (!_ledger.HasClassInRoom(ClassType.Narcissist)) return;
-            int n = Mathf.Max(0, ModConfig.Narcissist.SunscreenCount.Value);
+            int count = Mathf.Max(0, ModConfig.Narcissist.SunscreenCount.Value);
             string prefab = ModConfig.Narcissist.SunscreenItem.Value;
-            if (n == 0 || string.IsNullOrEmpty(prefab)) return;
+            if (count == 0 || string.IsNullOrEmpty(prefab)) return;
             foreach (Character character in characters)
             {
                 if (_ledger.GetClass(character) != ClassType.Narcissist) continue;
@@ -177,12 +177,12 @@ namespace RollOfTheScout
                 _levelGrantAttempts.TryGetValue(id, out int attempts);
                 if (attempts >= MaxGrantAttempts) continue;
                 List<string> prefabs = new List<string>();
-                for (int i = 0; i < n; i++) prefabs.Add(prefab);
+                for (int i = 0; i < count; i++) prefabs.Add(prefab);
                 if (HostApi.ForceGiveItemsToInventorySlots(character, prefabs))
                 {
                     _levelGranted.Add(id);
                     _levelGrantAttempts.Remove(id);
-                    Plugin.Log.LogInfo("[RollOfTheScout] 化妆盒：" + Nick(character) + " 本层强制获得 " + n + " 个" + prefab + "（覆盖物品栏）。");
+                    Plugin.Log.LogInfo("[RollOfTheScout] 化妆盒：" + Nick(character) + " 本层强制获得 " + count + " 个" + prefab + "（覆盖物品栏）。");
                 }
                 else
                 {
@@ -268,8 +268,8 @@ namespace RollOfTheScout
         private void GrantGunnerCannons(List<Character> characters)
         {
             if (!_ledger.HasClassInRoom(ClassType.Gunner)) return;
-            int n = Mathf.Max(0, ModConfig.Gunner.LevelCannonCount.Value);
-            if (n == 0) return;
+            int count = Mathf.Max(0, ModConfig.Gunner.LevelCannonCount.Value);
+            if (count == 0) return;
             foreach (Character character in characters)
             {
                 if (_ledger.GetClass(character) != ClassType.Gunner) continue;
@@ -282,7 +282,7 @@ namespace RollOfTheScout
                 if (attempts >= MaxGrantAttempts) continue;
 
                 _levelGrantGiven.TryGetValue(id, out int given);
-                for (int i = given; i < n; i++)
+                for (int i = given; i < count; i++)
                 {
                     // The loop stops at the first failed give, and given carries the successes of
                     // earlier passes, so a retry gives only the rest.
@@ -290,12 +290,12 @@ namespace RollOfTheScout
                     given++;
                 }
 
-                if (given >= n)
+                if (given >= count)
                 {
                     _levelGranted.Add(id);
                     _levelGrantAttempts.Remove(id);
                     _levelGrantGiven.Remove(id);
-                    Plugin.Log.LogInfo("[RollOfTheScout] 开炮：" + Nick(character) + " 本层获得 " + n + " 个童子军大炮 " + "ScoutCannonItem" + "。");
+                    Plugin.Log.LogInfo("[RollOfTheScout] 开炮：" + Nick(character) + " 本层获得 " + count + " 个童子军大炮 " + "ScoutCannonItem" + "。");
                 }
                 else
                 {
@@ -316,9 +316,9 @@ namespace RollOfTheScout
         private void TickGunnerCannon(List<Character> characters)
         {
             float interval = ModConfig.Gunner.CannonIntervalSeconds.Value;
-            int n = Mathf.Max(0, ModConfig.Gunner.CannonCount.Value);
+            int count = Mathf.Max(0, ModConfig.Gunner.CannonCount.Value);
             // Unlike the LoneWolf and Band timers, this timer does not advance while disabled.
-            if (interval <= 0f || n == 0) return;
+            if (interval <= 0f || count == 0) return;
             _gunnerCannonTimer += Time.deltaTime;
             if (_gunnerCannonTimer < interval) return;
             _gunnerCannonTimer = 0f;
@@ -329,7 +329,7 @@ namespace RollOfTheScout
                 int given = 0;
                 // Each failed give is skipped and never retried. The timer has already reset, so
                 // the next batch waits a full interval.
-                for (int i = 0; i < n; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (HostApi.GiveItemToInventorySlots(character, "ScoutCannonItem", out _)) given++;
                 }
@@ -426,18 +426,18 @@ namespace RollOfTheScout
             {
                 if (_ledger.GetClass(character) != ClassType.Band) continue;
                 if (IsDead(character)) continue;
-                int n1 = CountItemInInventory(character, "Bugle");
-                int n2 = CountItemInInventory(character, "Bugle_Scoutmaster Variant");
-                int n3 = CountItemInInventory(character, "Bugle_Magic");
+                int bugleCount = CountItemInInventory(character, "Bugle");
+                int scoutmasterCount = CountItemInInventory(character, "Bugle_Scoutmaster Variant");
+                int magicCount = CountItemInInventory(character, "Bugle_Magic");
                 // Example: 2 Bugles at 0.05 plus 1 horn at 0.1 gives total 0.2, logged as +20.
-                float total = n1 * bugle + n2 * scoutmaster + n3 * magic;
+                float total = bugleCount * bugle + scoutmasterCount * scoutmaster + magicCount * magic;
                 if (total != 0f) HostApi.BoostExtraStamina(character, total);
-                bool allThree = n1 > 0 && n2 > 0 && n3 > 0;
+                bool allThree = bugleCount > 0 && scoutmasterCount > 0 && magicCount > 0;
                 // A player holding all three types gets a sprint on every interval tick.
                 if (allThree) GrantSprint(character, "乐器", true, -1f);
-                if (n1 + n2 + n3 > 0)
+                if (bugleCount + scoutmasterCount + magicCount > 0)
                 {
-                    Plugin.Log.LogInfo("[RollOfTheScout] 乐器：" + Nick(character) + " 身背 小号×" + n1 + " 号角×" + n2 + " 友谊喇叭×" + n3 + "，" + "额外体力+" + (total * 100f).ToString("0.#") + (allThree ? "，三种齐全获得一次加速。" : "。"));
+                    Plugin.Log.LogInfo("[RollOfTheScout] 乐器：" + Nick(character) + " 身背 小号×" + bugleCount + " 号角×" + scoutmasterCount + " 友谊喇叭×" + magicCount + "，" + "额外体力+" + (total * 100f).ToString("0.#") + (allThree ? "，三种齐全获得一次加速。" : "。"));
                 }
             }
         }
@@ -605,17 +605,17 @@ namespace RollOfTheScout
             if (string.IsNullOrEmpty(id)) return;
             // Every blow of any of the three instruments counts, including Bugle blows that land
             // inside the cooldown below, because the count is taken before the cooldown check.
-            _bandBlowCount.TryGetValue(id, out int n);
-            n++;
-            _bandBlowCount[id] = n;
+            _bandBlowCount.TryGetValue(id, out int blows);
+            blows++;
+            _bandBlowCount[id] = blows;
             int window = ModConfig.Band.DrowsyEveryBlows.Value;
             float drowsy = ModConfig.Band.DrowsyPerBlows.Value;
             // Drowsiness fires on every window-th blow. With window 4 it fires on blows 4, 8 and
             // 12.
-            if (window > 0 && drowsy != 0f && n % window == 0)
+            if (window > 0 && drowsy != 0f && blows % window == 0)
             {
                 HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Drowsy, drowsy);
-                Plugin.Log.LogInfo("[RollOfTheScout] 演奏：" + Nick(character) + " 累计吹响 " + n + " 次，自身困倦+" + (drowsy * 100f).ToString("0.#"));
+                Plugin.Log.LogInfo("[RollOfTheScout] 演奏：" + Nick(character) + " 累计吹响 " + blows + " 次，自身困倦+" + (drowsy * 100f).ToString("0.#"));
             }
             if (itemName == "Bugle_Scoutmaster Variant")
             {
@@ -631,8 +631,8 @@ namespace RollOfTheScout
             // The cooldown only starts on a blow that gets past this check, so blows during the
             // cooldown don't extend it. It is set before the extra == 0 exit, so a Bugle blow
             // starts the cooldown even when it grants nothing.
-            if (cooldown > 0f && _bandBlowCooldownUntil.TryGetValue(id, out float goodUntil)
-                && Time.time < goodUntil) return;
+            if (cooldown > 0f && _bandBlowCooldownUntil.TryGetValue(id, out float cooldownUntil)
+                && Time.time < cooldownUntil) return;
             if (cooldown > 0f) _bandBlowCooldownUntil[id] = Time.time + cooldown;
             float extra = ModConfig.Band.BlowExtraStamina.Value;
             if (extra == 0f) return;
@@ -699,7 +699,7 @@ namespace RollOfTheScout
                 // Repeated calls for the same character within 1.5 s apply the effect once.
                 // OnNarcissistSunscreenConsumed also routes here. Without an id there is no guard,
                 // and every call applies.
-                if (_narcissistSunscreenGuardUntil.TryGetValue(id, out float guard) && Time.time < guard) return;
+                if (_narcissistSunscreenGuardUntil.TryGetValue(id, out float guardUntil) && Time.time < guardUntil) return;
                 _narcissistSunscreenGuardUntil[id] = Time.time + NarcissistSunscreenDedupWindow;
             }
             float refined = ModConfig.Narcissist.RefinedStamina.Value;

@@ -379,17 +379,17 @@ namespace RollOfTheScout
 
         private bool IsForcedEmoteName(string emoteName)
         {
-            string n = NormalizeEmoteName(emoteName);
-            if (string.IsNullOrEmpty(n))
+            string normalized = NormalizeEmoteName(emoteName);
+            if (string.IsNullOrEmpty(normalized))
                 return false;
 
             // 后空翻 / 装死 / 跳舞 的表情名视作强制效果表情，不能再作「转职-表情」。
-            if (n == "backflip" || n == "playdead" || n == "dance" || n == "dance1" || n == "dance2")
+            if (normalized == "backflip" || normalized == "playdead" || normalized == "dance" || normalized == "dance1" || normalized == "dance2")
                 return true;
 
             // 起舞随机池的第一个名字同样是强制效果表情。
             string firstName = NormalizeEmoteName(FirstDanceEmoteName());
-            return !string.IsNullOrEmpty(firstName) && string.Equals(n, firstName, StringComparison.Ordinal);
+            return !string.IsNullOrEmpty(firstName) && string.Equals(normalized, firstName, StringComparison.Ordinal);
         }
 
         /// <summary>角色播放「转职-表情」时尝试转职（被强制播放的表情不算）。</summary>
