@@ -36,7 +36,7 @@ namespace RollOfTheScout
                 if (string.IsNullOrEmpty(ffId)) continue;
 
                 // 冷却中的消防员无法接新任务
-                if (cooldown > 0f && _rescueCooldownUntil.TryGetValue(ffId, out float cd) && Time.time < cd)
+                if (cooldown > 0f && _rescueCooldownUntil.TryGetValue(ffId, out float until) && Time.time < until)
                 {
                     Plugin.Log.LogInfo("[RollOfTheScout] 火线救援：" + Nick(c) + " 冷却未结束，跳过对 " + Nick(downedTarget) + " 的救援。");
                     continue;
@@ -127,8 +127,8 @@ namespace RollOfTheScout
                     }
 
                     // 未背起目标：确认目标是否仍处于昏迷状态；昏迷状态结束则放弃
-                    Character check = FindCharacterById(characters, awaitId);
-                    if (check == null || !IsDowned(check))
+                    Character target = FindCharacterById(characters, awaitId);
+                    if (target == null || !IsDowned(target))
                         (doneCarry ??= new List<string>()).Add(ffId);
                 }
                 if (doneCarry != null) foreach (string d in doneCarry) _rescueAwaitCarry.Remove(d);
@@ -398,16 +398,16 @@ namespace RollOfTheScout
         private void GrantInitialPetrify(Character character, float petrifyFraction)
         {
             if (character == null || petrifyFraction <= 0f) return;
-            int localPercent = Mathf.Clamp(Mathf.RoundToInt(petrifyFraction * 100f), 0, 100);
-            if (localPercent <= 0) return;
+            int petrifyPoints = Mathf.Clamp(Mathf.RoundToInt(petrifyFraction * 100f), 0, 100);
+            if (petrifyPoints <= 0) return;
 
-            HostApi.SetPetrify(character, localPercent);
+            HostApi.SetPetrify(character, petrifyPoints);
 
             string id = _ledger.IdOf(character);
             if (string.IsNullOrEmpty(id)) return;
             _petrifyRestores[id] = new PetrifyRestore
             {
-                Target = localPercent,
+                Target = petrifyPoints,
                 NextCheck = Time.time + 1.5f,
                 Deadline = Time.time + 12f,
                 Reason = "开局石化",
@@ -596,19 +596,19 @@ namespace RollOfTheScout
             string name = item.gameObject.name;
 
             // 煤气中毒：每累计烤制若干次，自己中毒增加
-            int burnEvery = ModConfig.MasterChef.GasPoisonEveryCooks.Value;
-            float burnAmount = ModConfig.MasterChef.GasPoisonAmount.Value;
-            if (burnEvery > 0 && burnAmount > 0f && !string.IsNullOrEmpty(id))
+            int gasPoisonEvery = ModConfig.MasterChef.GasPoisonEveryCooks.Value;
+            float gasPoisonAmount = ModConfig.MasterChef.GasPoisonAmount.Value;
+            if (gasPoisonEvery > 0 && gasPoisonAmount > 0f && !string.IsNullOrEmpty(id))
             {
                 int count;
                 _chefCookCount.TryGetValue(id, out count);
                 count++;
                 _chefCookCount[id] = count;
-                if (count % burnEvery == 0)
+                if (count % gasPoisonEvery == 0)
                 {
-                    HostApi.ApplyStatus(chef, CharacterAfflictions.STATUSTYPE.Poison, burnAmount);
+                    HostApi.ApplyStatus(chef, CharacterAfflictions.STATUSTYPE.Poison, gasPoisonAmount);
                     Plugin.Log.LogInfo(
-                        $"[RollOfTheScout] 煤气中毒：{Nick(chef)} 本局已烤制 {count} 次，中毒+{burnAmount * 100f:0.#}。");
+                        $"[RollOfTheScout] 煤气中毒：{Nick(chef)} 本局已烤制 {count} 次，中毒+{gasPoisonAmount * 100f:0.#}。");
                 }
             }
 
