@@ -19,15 +19,15 @@ namespace RollOfTheScout
             if (character == null || item == null) return;
             if (_ledger.GetClass(character) != ClassType.Mage) return;
 
-            string mageName = ModConfig.Mage.ScrollItem.Value;
+            string scrollName = ModConfig.Mage.ScrollItem.Value;
             // An empty configured name turns off scroll handling entirely.
-            if (string.IsNullOrEmpty(mageName)) return;
+            if (string.IsNullOrEmpty(scrollName)) return;
 
             // 仅处理目标卷轴;用 TryGetItem 避免无效 itemID 时打印错误。
             if (!ItemDatabase.TryGetItem(item.itemID, out Item prefab) || prefab == null) return;
             // The item counts as the scroll only when its prefab's GameObject name equals the
             // configured name exactly.
-            if (prefab.gameObject.name != mageName) return;
+            if (prefab.gameObject.name != scrollName) return;
 
             if (IsSkeleton(character))
             {
@@ -445,7 +445,7 @@ namespace RollOfTheScout
         private void DoMageSacrifice(Character mage)
         {
             float radius = ModConfig.Mage.SacrificeRadius.Value;
-            string gluePrefab = ModConfig.Mage.SacrificeItem.Value;
+            string sacrificeItem = ModConfig.Mage.SacrificeItem.Value;
             float selfCurse = ModConfig.Mage.SacrificeSelfCurse.Value;
             List<Character> cands = new List<Character>();
             foreach (Character ch in HostApi.GetCharactersInRadius(mage.Center, radius))
@@ -459,11 +459,11 @@ namespace RollOfTheScout
             }
             // The target is fed the item only when both a candidate and a configured item exist.
             // The caster's own buffs and curse below always apply.
-            if (cands.Count > 0 && !string.IsNullOrEmpty(gluePrefab))
+            if (cands.Count > 0 && !string.IsNullOrEmpty(sacrificeItem))
             {
                 Character target = cands[UnityEngine.Random.Range(0, cands.Count)];
-                FeedTransientItem(target, gluePrefab, "黑魔法·献祭");
-                Plugin.Log.LogInfo("[RollOfTheScout] 黑魔法·献祭：" + Nick(mage) + " 使 " + Nick(target) + " 被使用 " + gluePrefab + "。");
+                FeedTransientItem(target, sacrificeItem, "黑魔法·献祭");
+                Plugin.Log.LogInfo("[RollOfTheScout] 黑魔法·献祭：" + Nick(mage) + " 使 " + Nick(target) + " 被使用 " + sacrificeItem + "。");
             }
             else
             {
@@ -479,13 +479,13 @@ namespace RollOfTheScout
         /// <summary>易位:随机挑 1 名离施法者超过设定距离的玩家 → 与其互相 RPC 传送;无候选则发 1 个曲迁菇。</summary>
         private void DoMageSwap(Character mage)
         {
-            float target = ModConfig.Mage.SwapMinDistance.Value;
-            Character pick = PickRandomFarPlayer(mage, target);
+            float minDistance = ModConfig.Mage.SwapMinDistance.Value;
+            Character pick = PickRandomFarPlayer(mage, minDistance);
             // With no far enough player, the caster gets a WarpFungus item instead of a swap.
             if (pick == null)
             {
                 GiveMageItem(mage, "WarpFungus");
-                Plugin.Log.LogInfo($"[RollOfTheScout] 黑魔法·易位：{Nick(mage)} 附近没有 {target:0.#} 米外的玩家，改为获得 1 个曲迁菇。");
+                Plugin.Log.LogInfo($"[RollOfTheScout] 黑魔法·易位：{Nick(mage)} 附近没有 {minDistance:0.#} 米外的玩家，改为获得 1 个曲迁菇。");
                 return;
             }
             // Both positions are read before either RPC is sent, so each player goes to the spot

@@ -61,11 +61,11 @@ public sealed partial class HostClassManager : UnityEngine.MonoBehaviour, Photon
     /// </summary>
     private static PhotonView ResolveMageTornadoInitView()
     {
-        TornadoSpawner db = UnityEngine.Object.FindFirstObjectByType<TornadoSpawner>();
-        if (db != null)
+        TornadoSpawner spawner = UnityEngine.Object.FindFirstObjectByType<TornadoSpawner>();
+        if (spawner != null)
         {
-            PhotonView owner = db.GetComponent<PhotonView>();
-            if (owner != null) return owner;
+            PhotonView spawnerView = spawner.GetComponent<PhotonView>();
+            if (spawnerView != null) return spawnerView;
         }
 
         foreach (PhotonView pv in UnityEngine.Object.FindObjectsByType<PhotonView>(
@@ -204,13 +204,13 @@ public sealed partial class HostClassManager : UnityEngine.MonoBehaviour, Photon
     {
         if (mage == null) return;
         float dist = Mathf.Max(1f, distance);
-        Vector2 r2 = UnityEngine.Random.insideUnitCircle;
+        Vector2 circle = UnityEngine.Random.insideUnitCircle;
         // A near-zero random vector cannot be normalised into a direction, so it falls back to +x.
         // After scaling, the spawn always lies exactly dist away horizontally; with dist 5 it
         // lands on a radius-5 circle at Center height.
-        if (r2.sqrMagnitude < 1e-4f) r2 = Vector2.right;
-        r2 = r2.normalized * dist;
-        Vector3 at = mage.Center + new Vector3(r2.x, 0f, r2.y);
+        if (circle.sqrMagnitude < 1e-4f) circle = Vector2.right;
+        circle = circle.normalized * dist;
+        Vector3 at = mage.Center + new Vector3(circle.x, 0f, circle.y);
         GameObject go = SpawnMagePrefab(
             new[] { "MushroomZombie", "MushroomZombie_Player", "0_Items/MushroomZombie" },
             at, UnityEngine.Random.rotation);
@@ -247,10 +247,10 @@ public sealed partial class HostClassManager : UnityEngine.MonoBehaviour, Photon
         // The distance and chase time are each at least 1.
         float dist = Mathf.Max(1f, ModConfig.Mage.RevenantDistance.Value);
         float chase = Mathf.Max(1f, ModConfig.Mage.RevenantChaseTime.Value);
-        Vector2 r2 = UnityEngine.Random.insideUnitCircle;
-        if (r2.sqrMagnitude < 1e-4f) r2 = Vector2.right;
-        r2 = r2.normalized * dist;
-        Vector3 at = mage.Center + new Vector3(r2.x, 0f, r2.y);
+        Vector2 circle = UnityEngine.Random.insideUnitCircle;
+        if (circle.sqrMagnitude < 1e-4f) circle = Vector2.right;
+        circle = circle.normalized * dist;
+        Vector3 at = mage.Center + new Vector3(circle.x, 0f, circle.y);
         GameObject go;
         try
         {
