@@ -55,7 +55,7 @@ namespace RollOfTheScout
                 // 人类版:石化 +X% + 延迟设定时长后触发随机效果
                 float petrify = ModConfig.Mage.HumanPetrify.Value;
                 if (petrify != 0f)
-                    HostApi.ApplyStatus(character, (CharacterAfflictions.STATUSTYPE)13, petrify);
+                    HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Petrify, petrify);
                 // A negative delay is treated as 0. In that case the effect runs right away
                 // instead of being queued.
                 float delay = Mathf.Max(0f, ModConfig.Mage.HumanDelaySeconds.Value);
@@ -625,7 +625,7 @@ namespace RollOfTheScout
                 if (IsDead(ch)) continue;
                 HostApi.ApplyStatusPair(ch,
                     CharacterAfflictions.STATUSTYPE.Curse, curse,
-                    (CharacterAfflictions.STATUSTYPE)13, petrify);
+                    CharacterAfflictions.STATUSTYPE.Petrify, petrify);
                 hit++;
             }
             Plugin.Log.LogInfo($"[RollOfTheScout] 黑魔法·反噬：{Nick(mage)} 使半径 {radius:0.#} 米内 {hit} 名玩家诅咒+{curse * 100f:0.#}、石化+{petrify * 100f:0.#}。");

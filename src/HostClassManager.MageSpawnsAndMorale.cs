@@ -588,7 +588,7 @@ public sealed partial class HostClassManager : UnityEngine.MonoBehaviour, Photon
     {
         if (character == null || types == null) return false;
         for (int i = 0; i < types.Length; i++)
-            if (HostApi.GetStatus(character, types[i]) > 0.0001f)
+            if (HostApi.GetStatus(character, types[i]) > StatusPresenceEpsilon)
                 return true;
         return false;
     }

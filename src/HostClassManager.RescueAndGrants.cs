@@ -365,7 +365,7 @@ namespace RollOfTheScout
             _initialCurse[id] = new InitialCurseGrant
             {
                 Target = curse,
-                NextCheck = Time.time + 2f,
+                NextCheck = Time.time + InitialCurseRecheckDelay,
                 Deadline = Time.time + MilesCurseSlowRetrySeconds,
             };
         }
@@ -381,7 +381,7 @@ namespace RollOfTheScout
             // 主机可见诅咒度达到目标（容差内）则结束巡检
             if (status >= grant.Target - 0.5f / 40f)
             { _initialCurse.Remove(id); return; }
-            if (grant.Retries >= 2 || Time.time >= grant.Deadline)
+            if (grant.Retries >= InitialCurseMaxRetries || Time.time >= grant.Deadline)
             {
                 Plugin.Log.LogWarning($"[RollOfTheScout] 开局诅咒校正结束：{Nick(character)} 主机可见 {status * 100f:0.#} / 目标 {grant.Target * 100f:0.#}" +
                     "（客机未把该变化同步回主机时属正常现象）。");
@@ -391,7 +391,7 @@ namespace RollOfTheScout
             if (Time.time < grant.NextCheck) return;
             HostApi.SetStatusAbsolute(character, CharacterAfflictions.STATUSTYPE.Curse, grant.Target);
             grant.Retries++;
-            grant.NextCheck = Time.time + 2f;
+            grant.NextCheck = Time.time + InitialCurseRecheckDelay;
             Plugin.Log.LogInfo($"[RollOfTheScout] 开局诅咒补发（第 {grant.Retries} 次）：{Nick(character)} 校正为 {grant.Target * 100f:0.#}");
         }
 
@@ -408,8 +408,8 @@ namespace RollOfTheScout
             _petrifyRestores[id] = new PetrifyRestore
             {
                 Target = petrifyPoints,
-                NextCheck = Time.time + 1.5f,
-                Deadline = Time.time + 12f,
+                NextCheck = Time.time + PetrifyRecheckDelay,
+                Deadline = Time.time + PetrifyRestoreTimeout,
                 Reason = "开局石化",
             };
         }
@@ -430,7 +430,7 @@ namespace RollOfTheScout
                 if (IsDead(c)) continue;
                 int attempts;
                 _levelGrantAttempts.TryGetValue(id, out attempts);
-                if (attempts >= 5) continue;  // 连续5次失败才放弃
+                if (attempts >= MaxGrantAttempts) continue;  // 连续5次失败才放弃
 
                 List<WeightedItem> pool = type == ClassType.Explorer ? BuildExplorerPool() : BuildDoctorPool();
                 int count = type == ClassType.Explorer
@@ -469,7 +469,7 @@ namespace RollOfTheScout
                 if (!HostApi.IsInventoryReady(c)) continue;
                 int attempts;
                 _levelGrantAttempts.TryGetValue(id, out attempts);
-                if (attempts >= 5) continue;
+                if (attempts >= MaxGrantAttempts) continue;
                 // given carries the successes of earlier passes, so a retry gives only the rest.
                 _levelGrantGiven.TryGetValue(id, out int given);
                 for (int i = given; i < want; i++)
@@ -513,7 +513,7 @@ namespace RollOfTheScout
                 if (!HostApi.IsInventoryReady(c)) continue;
                 int attempts;
                 _levelGrantAttempts.TryGetValue(id, out attempts);
-                if (attempts >= 5) continue;
+                if (attempts >= MaxGrantAttempts) continue;
                 // given carries the successes of earlier passes, so a retry gives only the rest.
                 _levelGrantGiven.TryGetValue(id, out int given);
                 for (int i = given; i < want; i++)

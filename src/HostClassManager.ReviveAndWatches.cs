@@ -67,7 +67,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 // The first check runs on the next tick. Players whose values have not synced yet
                 // are retried until the six-second deadline.
                 existing.NextCheck = now;
-                existing.Deadline = now + 6f;
+                existing.Deadline = now + MoraleRevertTimeout;
             }
             else
             {
@@ -79,7 +79,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                     PetrifyBefore = petrifyBefore,
                     PetrifyPenalty = petrifyRemaining,
                     NextCheck = now,
-                    Deadline = now + 6f
+                    Deadline = now + MoraleRevertTimeout
                 };
             }
 
@@ -273,8 +273,8 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
         _petrifyRestores[id] = new PetrifyRestore
         {
             Target = targetPetrify,
-            NextCheck = Time.time + 1.5f,
-            Deadline = Time.time + 12f
+            NextCheck = Time.time + PetrifyRecheckDelay,
+            Deadline = Time.time + PetrifyRestoreTimeout
         };
 
         Plugin.Log.LogInfo(
@@ -360,7 +360,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
         // earlier set was overridden.
         HostApi.SetPetrify(character, job.Target);
         job.Applied++;
-        job.NextCheck = Time.time + 1.5f;
+        job.NextCheck = Time.time + PetrifyRecheckDelay;
 
         if (job.Applied == 1)
         {
@@ -439,7 +439,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                     // counts from registration.
                     watch.Elapsed = 0f;
                 }
-                else if (watch.Elapsed >= 10f)
+                else if (watch.Elapsed >= SprintApplyTimeout)
                 {
                     Plugin.Log.LogWarning($"[RollOfTheScout] {watch.Reason}：未观察到 {Nick(target)} 的{label}生效，跳过困倦清除。");
                     finished ??= [];
@@ -462,7 +462,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 finished ??= [];
                 finished.Add(pair.Key);
             }
-            else if (watch.Elapsed >= 180f)
+            else if (watch.Elapsed >= SprintEndTimeout)
             {
                 Plugin.Log.LogWarning($"[RollOfTheScout] {watch.Reason}：{Nick(target)} 的{label}监听超时（180 秒），放弃困倦清除。");
                 finished ??= [];
@@ -529,7 +529,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                         watch.Elapsed = 0f;
                         watch.PhaseElapsed = 0f;
                     }
-                    else if (watch.Elapsed >= 10f)
+                    else if (watch.Elapsed >= StaminaApplyTimeout)
                     {
                         Plugin.Log.LogWarning($"[RollOfTheScout] {reason}：未观察到 {Nick(target)} 的无限体力生效，跳过困倦清除。");
                         done = true;
@@ -543,7 +543,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                         watch.PhaseElapsed = 0f;
                         Plugin.Log.LogInfo($"[RollOfTheScout] {reason}：{Nick(target)} 无限体力结束（实测持续约 {watch.Elapsed:0.#} 秒），开始等待其后续困倦叠加结束。");
                     }
-                    else if (watch.Elapsed >= 180f)
+                    else if (watch.Elapsed >= StaminaEndTimeout)
                     {
                         Plugin.Log.LogWarning($"[RollOfTheScout] {reason}：{Nick(target)} 的无限体力监听超时（180 秒），放弃困倦清除。");
                         done = true;
@@ -556,7 +556,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                         watch.Phase = StaminaDrowsyPhase.WaitDrowsyEnd;
                         watch.PhaseElapsed = 0f;
                     }
-                    else if (watch.PhaseElapsed >= 60f)
+                    else if (watch.PhaseElapsed >= DrowsyAppearTimeout)
                     {
                         done = true;
                     }
