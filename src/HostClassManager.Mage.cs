@@ -514,8 +514,7 @@ namespace RollOfTheScout
             // With no living player at all, the tornado spawns at the caster's position.
             Vector3 spawnPos = randomAlive != null ? randomAlive.Center : mage.Center;
 
-            bool ok = SpawnMageTornado(spawnPos);
-            if (ok)
+            if (SpawnMageTornado(spawnPos))
                 Plugin.Log.LogInfo(randomAlive != null
                     ? "[RollOfTheScout] 黑魔法·天灾：" + Nick(mage) + " 在 " + Nick(randomAlive) + " 处生成龙卷风。"
                     : "[RollOfTheScout] 黑魔法·天灾：" + Nick(mage) + " 场上无其他存活玩家，在自己脚下生成龙卷风。");
