@@ -488,7 +488,7 @@ namespace RollOfTheScout
             {
                 // The 15 slots are status deltas sent in one call. Index 13 is treated as petrify
                 // here, so the general reduction skips it and it gets only its own scaled amount.
-                float[] deltas = new float[15];
+                float[] deltas = new float[HostApi.StatusArrayLength];
                 const int petrifyIndex = 13;
                 foreach (int index in MageCurableIndices)
                 {

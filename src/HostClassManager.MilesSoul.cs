@@ -111,7 +111,7 @@ namespace RollOfTheScout
         /// </summary>
         private bool IsMilesLocalActor(int actorNumber)
             => _milesLocalClients.TryGetValue(actorNumber, out float seen)
-               && Time.time - seen <= 12f
+               && Time.time - seen <= MilesLocalClientTimeout
                && PhotonNetwork.CurrentRoom?.GetPlayer(actorNumber) != null;
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace RollOfTheScout
         private bool IsMilesLocalReady(int actorNumber)
             => IsMilesLocalActor(actorNumber)
                && _milesLocalReady.TryGetValue(actorNumber, out float seen)
-               && Time.time - seen <= 12f;
+               && Time.time - seen <= MilesLocalClientTimeout;
 
         /// <summary>
         /// Only the master acts on this, and only for characters owned by another player whose
@@ -179,7 +179,7 @@ namespace RollOfTheScout
         {
             Character target = FindCharacterByActor(actorNumber);
             int classType = target != null ? (int) _ledger.GetClass(target) : 0;
-            if (classType != 26)
+            if (classType != (int)ClassType.MilesSoul)
             {
                 _milesLocalReady.Remove(actorNumber);
                 return;
@@ -422,7 +422,7 @@ namespace RollOfTheScout
                 // The reduction waits while petrify has risen within MilesPetrifyQuietWindow, but
                 // never more than 4 s after it was first queued. A steady rise therefore cannot
                 // hold it back forever.
-                if (_milesPetrifyLastIncrease.TryGetValue(playerId, out float increaseAt) && Time.time - increaseAt < MilesPetrifyQuietWindow && Time.time - pending.FirstQueuedAt < 4f) continue;
+                if (_milesPetrifyLastIncrease.TryGetValue(playerId, out float increaseAt) && Time.time - increaseAt < MilesPetrifyQuietWindow && Time.time - pending.FirstQueuedAt < MilesPetrifyMaxDefer) continue;
                 int before = HostApi.GetPetrify(character);
                 // Example: 60 with 25 pending gives 35; 10 with 25 pending gives 0.
                 int after = Mathf.Clamp(before - pending.Amount, 0, 100);
@@ -470,7 +470,7 @@ namespace RollOfTheScout
             _milesPreUsePetrify.Remove(playerId);
             // A snapshot is single-use. It is removed even when older than 1.5 s, and then -1 is
             // returned.
-            return Time.time - snapshot.Value <= 1.5f ? snapshot.Key : -1;
+            return Time.time - snapshot.Value <= MilesPreUsePetrifyLifetime ? snapshot.Key : -1;
         }
 
         /// <summary>

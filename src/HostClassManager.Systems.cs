@@ -490,7 +490,7 @@ public sealed partial class HostClassManager
             // Repeat calls for the same player within 0.5 s apply no extra injury. With no player
             // id there is no guard.
             if (_tricksterEatGuardUntil.TryGetValue(playerId, out var guardUntil) && Time.time < guardUntil) return;
-            _tricksterEatGuardUntil[playerId] = Time.time + 0.5f;
+            _tricksterEatGuardUntil[playerId] = Time.time + TricksterEatDedupWindow;
         }
 
         HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Injury, injury);
@@ -790,13 +790,13 @@ public sealed partial class HostClassManager
             // blocks the spawn. Example: threshold 3 spawns on uses 3, 6, 9.
             count -= threshold;
             // The cap counts every living scoutmaster, whoever spawned it.
-            if (CountLivingScoutmasters() < 4)
+            if (CountLivingScoutmasters() < MilesScoutmasterMaxAlive)
             {
                 SpawnMilesScoutmaster(character);
             }
             else
             {
-                Plugin.Log.LogInfo($"[RollOfTheScout] 众魂阻挠：场上童军领队已达上限（{4} 名），本次不生成。");
+                Plugin.Log.LogInfo($"[RollOfTheScout] 众魂阻挠：场上童军领队已达上限（{MilesScoutmasterMaxAlive} 名），本次不生成。");
             }
         }
         _milesGemUseCount[playerId] = count;

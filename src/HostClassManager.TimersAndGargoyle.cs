@@ -421,7 +421,7 @@ namespace RollOfTheScout
             // the first frame after each reset. The flag is set even when no dancer is in the
             // room, so that cycle's warning is used up.
             if (dancerFrenzyInterval > 0f && !_dancerFrenzyWarned
-                && dancerFrenzyInterval - _dancerDanceTimer <= 10f)
+                && dancerFrenzyInterval - _dancerDanceTimer <= BackflipWarnLeadSeconds)
             {
                 _dancerFrenzyWarned = true;
                 if (_ledger.HasClassInRoom(ClassType.Dancer))
@@ -479,7 +479,7 @@ namespace RollOfTheScout
             // Same one-warning-per-cycle scheme as the dancer. The text is the same
             // BackflipWarnText, and the slip timer runs independently of the dancer timer.
             if (daihaoSlipInterval > 0f && !_daihaoSliplWarned
-                && daihaoSlipInterval - _daihaoSliplTimer <= 10f)
+                && daihaoSlipInterval - _daihaoSliplTimer <= BackflipWarnLeadSeconds)
             {
                 _daihaoSliplWarned = true;
                 if (_ledger.HasClassInRoom(ClassType.Daihao))
