@@ -244,41 +244,41 @@ namespace RollOfTheScout
             if (!HostApi.CanAcceptPickup(character)) return GargoylePickupResult.Keep;
 
             // ── Stone-branch roll: cumulative thresholds, each capped at 1 ──
-            float thr0 = Mathf.Clamp01(ModConfig.Gargoyle.StoneNoChangeChance.Value);
-            float thr1 = Mathf.Min(1f, thr0 + Mathf.Clamp01(ModConfig.Gargoyle.StonePetrifyStaminaChance.Value));
-            float thr2 = Mathf.Min(1f, thr1 + Mathf.Clamp01(ModConfig.Gargoyle.StoneHungerSprintChance.Value));
-            float thr3 = Mathf.Min(1f, thr2 + Mathf.Clamp01(ModConfig.Gargoyle.StoneCleanseChance.Value));
-            float thr4 = Mathf.Min(1f, thr3 + Mathf.Clamp01(ModConfig.Gargoyle.StoneStatueChance.Value));
+            float noChangeAt = Mathf.Clamp01(ModConfig.Gargoyle.StoneNoChangeChance.Value);
+            float petrifyStaminaAt = Mathf.Min(1f, noChangeAt + Mathf.Clamp01(ModConfig.Gargoyle.StonePetrifyStaminaChance.Value));
+            float hungerSprintAt = Mathf.Min(1f, petrifyStaminaAt + Mathf.Clamp01(ModConfig.Gargoyle.StoneHungerSprintChance.Value));
+            float cleanseAt = Mathf.Min(1f, hungerSprintAt + Mathf.Clamp01(ModConfig.Gargoyle.StoneCleanseChance.Value));
+            float statueAt = Mathf.Min(1f, cleanseAt + Mathf.Clamp01(ModConfig.Gargoyle.StoneStatueChance.Value));
             float roll = UnityEngine.Random.value;
-            if (roll < thr0) return GargoylePickupResult.Keep;                          // stone unchanged
-            if (roll < thr1)                                                            // petrify + stamina
+            if (roll < noChangeAt) return GargoylePickupResult.Keep;                    // stone unchanged
+            if (roll < petrifyStaminaAt)                                                // petrify + stamina
             {
-                int pGain = Mathf.Max(0, ModConfig.Gargoyle.StonePetrifyGain.Value);
-                if (pGain > 0)
-                    HostApi.SetPetrify(character, Mathf.Clamp(petrify + pGain, 0, 100));
-                float inj = Mathf.Max(0f, ModConfig.Gargoyle.StoneInjuryReduce.Value);
-                if (inj > 0f) HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Injury, -inj);
+                int petrifyGain = Mathf.Max(0, ModConfig.Gargoyle.StonePetrifyGain.Value);
+                if (petrifyGain > 0)
+                    HostApi.SetPetrify(character, Mathf.Clamp(petrify + petrifyGain, 0, 100));
+                float injuryReduce = Mathf.Max(0f, ModConfig.Gargoyle.StoneInjuryReduce.Value);
+                if (injuryReduce > 0f) HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Injury, -injuryReduce);
                 float stamina = ModConfig.Gargoyle.StoneStaminaGain.Value;
                 if (stamina != 0f) HostApi.BoostExtraStamina(character, stamina);
-                Plugin.Log.LogInfo($"[RollOfTheScout] 石化·石头：{Nick(character)} +{pGain} "
-                                   + $"石化、-{inj * 100f:0.#} 损伤、+{stamina} 体力（石头消失）。");
+                Plugin.Log.LogInfo($"[RollOfTheScout] 石化·石头：{Nick(character)} +{petrifyGain} "
+                                   + $"石化、-{injuryReduce * 100f:0.#} 损伤、+{stamina} 体力（石头消失）。");
                 return GargoylePickupResult.Vanish;
             }
-            if (roll < thr2)                                                            // petrify + hunger + sprint
+            if (roll < hungerSprintAt)                                                  // petrify + hunger + sprint
             {
-                int pGain = Mathf.Max(0, ModConfig.Gargoyle.StonePetrifyGain.Value);
-                if (pGain > 0)
-                    HostApi.SetPetrify(character, Mathf.Clamp(petrify + pGain, 0, 100));
+                int petrifyGain = Mathf.Max(0, ModConfig.Gargoyle.StonePetrifyGain.Value);
+                if (petrifyGain > 0)
+                    HostApi.SetPetrify(character, Mathf.Clamp(petrify + petrifyGain, 0, 100));
                 float hungerReduce = Mathf.Max(0f, ModConfig.Gargoyle.StoneHungerReduce.Value);
                 if (hungerReduce > 0f)
                     HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Hunger, -hungerReduce);
                 if (ModConfig.Gargoyle.StoneSprintEnabled.Value)
                     GrantSprint(character, "石化·解饿", false, -1f);
-                Plugin.Log.LogInfo($"[RollOfTheScout] 石化·解饿：{Nick(character)} +{pGain} 石化、"
+                Plugin.Log.LogInfo($"[RollOfTheScout] 石化·解饿：{Nick(character)} +{petrifyGain} 石化、"
                                    + $"-{hungerReduce * 100f:0.#} 饥饿并获得一次加速（石头消失）。");
                 return GargoylePickupResult.Vanish;
             }
-            if (roll < thr3)                                                            // cleanse
+            if (roll < cleanseAt)                                                       // cleanse
             {
                 HostApi.ClearNegativeStatuses(character, true, true);   // everything but curse + petrify
                 if (ModConfig.Gargoyle.StoneCleanseInvincible.Value
@@ -290,7 +290,7 @@ namespace RollOfTheScout
                                    + $"（诅咒与石化除外，石头消失）。");
                 return GargoylePickupResult.Vanish;
             }
-            if (roll < thr4)                                                            // statue or curse
+            if (roll < statueAt)                                                        // statue or curse
             {
                 int highThreshold = ModConfig.Gargoyle.StoneStatueHighThreshold.Value;
                 int lowThreshold = ModConfig.Gargoyle.StoneStatueLowThreshold.Value;
@@ -320,7 +320,7 @@ namespace RollOfTheScout
                 // Below the low threshold the roll is spent but the Stone stays.
                 return GargoylePickupResult.Keep;
             }
-            // Reached when the bands sum below 1, or on a roll of exactly 1.0 when thr4 is 1.
+            // Reached when the bands sum below 1, or on a roll of exactly 1.0 when statueAt is 1.
             return GargoylePickupResult.Keep;
         }
 
