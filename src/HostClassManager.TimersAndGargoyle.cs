@@ -206,14 +206,14 @@ namespace RollOfTheScout
                 {
                     // The sign comes from SkeletonStaminaPer. For example, -0.02 with 3 skeleton
                     // players gives each living necromancer -0.06 extra stamina.
-                    float negative = perSkeleton * skelCount;
+                    float delta = perSkeleton * skelCount;
                     foreach (Character ch in characters)
                     {
                         if (_ledger.GetClass(ch) != ClassType.Necromancer) continue;
                         if (IsDead(ch)) continue;
-                        HostApi.BoostExtraStamina(ch, negative);
+                        HostApi.BoostExtraStamina(ch, delta);
                     }
-                    Plugin.Log.LogInfo($"[RollOfTheScout] 亡灵：场上 {skelCount} 名骷髅玩家，为死灵法师各 +{negative * 100f:0.#} 额外体力。");
+                    Plugin.Log.LogInfo($"[RollOfTheScout] 亡灵：场上 {skelCount} 名骷髅玩家，为死灵法师各 +{delta * 100f:0.#} 额外体力。");
                 }
             }
 
@@ -457,8 +457,8 @@ namespace RollOfTheScout
             if (daihaoVoiceInterval > 0f && _daihaoVoiceTimer >= daihaoVoiceInterval)
             {
                 _daihaoVoiceTimer = 0f;
-                float dmVoice = ModConfig.Daihao.VoiceStamina.Value;
-                if (dmVoice > 0f)
+                float voiceStamina = ModConfig.Daihao.VoiceStamina.Value;
+                if (voiceStamina > 0f)
                 {
                     foreach (Character ch in characters)
                     {
@@ -468,8 +468,8 @@ namespace RollOfTheScout
                         // at that moment. Silence for that tick means no bonus, and nothing is
                         // carried over.
                         if (!IsActuallySpeaking(ch)) continue;
-                        HostApi.BoostExtraStamina(ch, dmVoice);
-                        Plugin.Log.LogInfo($"[RollOfTheScout] 喂喂喂：{Nick(ch)} 正在讲话，+{dmVoice * 100f:0.#} 额外体力。");
+                        HostApi.BoostExtraStamina(ch, voiceStamina);
+                        Plugin.Log.LogInfo($"[RollOfTheScout] 喂喂喂：{Nick(ch)} 正在讲话，+{voiceStamina * 100f:0.#} 额外体力。");
                     }
                 }
             }
@@ -532,9 +532,9 @@ namespace RollOfTheScout
             if (daihaoEggStaminaInterval > 0f && _daihaoEggStaminaTimer >= daihaoEggStaminaInterval)
             {
                 _daihaoEggStaminaTimer = 0f;
-                float dmEggSta = ModConfig.Daihao.ProductionStamina.Value;
-                string dmEggItem = ModConfig.Daihao.ProductionItem.Value;
-                if (dmEggSta > 0f && !string.IsNullOrEmpty(dmEggItem))
+                float eggStamina = ModConfig.Daihao.ProductionStamina.Value;
+                string eggItem = ModConfig.Daihao.ProductionItem.Value;
+                if (eggStamina > 0f && !string.IsNullOrEmpty(eggItem))
                 {
                     foreach (Character ch in characters)
                     {
@@ -542,9 +542,9 @@ namespace RollOfTheScout
                         if (IsDead(ch)) continue;
                         // Stamina is granted only while the egg item configured as ProductionItem
                         // is in the inventory. An empty item id turns this off.
-                        if (!HasItemInInventory(ch, dmEggItem)) continue;
-                        HostApi.BoostExtraStamina(ch, dmEggSta);
-                        Plugin.Log.LogInfo($"[RollOfTheScout] 生产：{Nick(ch)} 物品栏中有{dmEggItem}，+{dmEggSta * 100f:0.#} 额外体力。");
+                        if (!HasItemInInventory(ch, eggItem)) continue;
+                        HostApi.BoostExtraStamina(ch, eggStamina);
+                        Plugin.Log.LogInfo($"[RollOfTheScout] 生产：{Nick(ch)} 物品栏中有{eggItem}，+{eggStamina * 100f:0.#} 额外体力。");
                     }
                 }
             }
@@ -555,9 +555,9 @@ namespace RollOfTheScout
             if (daihaoAllInterval > 0f && _daihaoAllSameTimer >= daihaoAllInterval)
             {
                 _daihaoAllSameTimer = 0f;
-                float dmAllReduce = ModConfig.Daihao.AllSameInjuryReduce.Value;
-                float dmAllRadius = ModConfig.Daihao.AllSameRadius.Value;
-                if (dmAllReduce > 0f && dmAllRadius > 0f && _ledger.HasClassInRoom(ClassType.Daihao))
+                float allSameReduce = ModConfig.Daihao.AllSameInjuryReduce.Value;
+                float allSameRadius = ModConfig.Daihao.AllSameRadius.Value;
+                if (allSameReduce > 0f && allSameRadius > 0f && _ledger.HasClassInRoom(ClassType.Daihao))
                 {
                     foreach (Character ch in characters)
                     {
@@ -566,12 +566,12 @@ namespace RollOfTheScout
                         // Other daihaos are counted per character. For example, 0.05 per other
                         // daihao with 2 others in range removes 0.1 injury, which the log shows as
                         // "-10".
-                        int others = CountOtherDaihaoInRadius(ch, dmAllRadius);
+                        int others = CountOtherDaihaoInRadius(ch, allSameRadius);
                         if (others > 0)
                         {
-                            float total = dmAllReduce * others;
+                            float total = allSameReduce * others;
                             HostApi.ApplyStatus(ch, CharacterAfflictions.STATUSTYPE.Injury, -total);
-                            Plugin.Log.LogInfo($"[RollOfTheScout] 我们全都是：{Nick(ch)} 半径 {dmAllRadius:0.#} 米内有 {others} 名其他待皓，"
+                            Plugin.Log.LogInfo($"[RollOfTheScout] 我们全都是：{Nick(ch)} 半径 {allSameRadius:0.#} 米内有 {others} 名其他待皓，"
                                 + $"-{total * 100f:0.#} 损伤。");
                         }
                     }
