@@ -49,21 +49,21 @@ namespace RollOfTheScout
             if (!MilesGemItems.Contains(gemName)) return;
             bool firstInRoom = _milesGemPicked.Add(gemName);
             string id = _ledger.IdOf(character);
-            HashSet<string> set;
+            HashSet<string> playerGems;
             // With no ledger id, the room-wide set stands in for per-player tracking.
-            if (string.IsNullOrEmpty(id)) set = null;
-            else if (!_milesGemsByPlayer.TryGetValue(id, out set)) { set = new HashSet<string>(); _milesGemsByPlayer[id] = set; }
-            bool first = set != null ? set.Add(gemName) : firstInRoom;
+            if (string.IsNullOrEmpty(id)) playerGems = null;
+            else if (!_milesGemsByPlayer.TryGetValue(id, out playerGems)) { playerGems = new HashSet<string>(); _milesGemsByPlayer[id] = playerGems; }
+            bool first = playerGems != null ? playerGems.Add(gemName) : firstInRoom;
             if (!first) return;
             float cost = GemFirstPickCurse(gemName);
             if (cost > 0f) ReduceMilesCurse(character, cost, "\u5c01\u5370\u4e4b\u529b\u00b7" + gemName + "\u9996\u62fe");
             else Plugin.Log.LogInfo("[RollOfTheScout] \u5c01\u5370\u4e4b\u529b\uff1a" + Nick(character) + " \u9996\u6b21\u62fe\u53d6 " + gemName + "\uff08\u9996\u62fe\u8bc5\u5496\u4e3a 0\uff09\u3002");
             // The check runs only on a first pickup, so the reward comes with the pickup that
             // completes the set.
-            bool have = set != null
-                ? set.Contains("Amulet_Healing") && set.Contains("Amulet_SuperJump") && set.Contains("Amulet_Clone") && set.Contains("Amulet_InfiniteStamina")
+            bool hasAllGems = playerGems != null
+                ? playerGems.Contains("Amulet_Healing") && playerGems.Contains("Amulet_SuperJump") && playerGems.Contains("Amulet_Clone") && playerGems.Contains("Amulet_InfiniteStamina")
                 : _milesGemPicked.Contains("Amulet_Healing") && _milesGemPicked.Contains("Amulet_SuperJump") && _milesGemPicked.Contains("Amulet_Clone") && _milesGemPicked.Contains("Amulet_InfiniteStamina");
-            if (!have) return;
+            if (!hasAllGems) return;
             // A bonus of zero or less skips only the curse reduction. The remaining rewards still
             // apply.
             float bonus = ModConfig.MilesSoul.PowerCurse.Value;
