@@ -78,7 +78,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		d.CorrectValues();
 		if (d.currentHat != 27)
 		{
-			Plugin.Log.LogWarning((object)$"[{"RollOfTheScout"}] \u4e07\u5723\u8282\uff1a\u5e3d\u5b50\u7f16\u53f7 {27} \u8d85\u51fa\u539f\u7248\u8303\u56f4\uff0c\u5df2\u8df3\u8fc7 {player.NickName}\u3002");
+			Plugin.Log.LogWarning($"[{"RollOfTheScout"}] \u4e07\u5723\u8282\uff1a\u5e3d\u5b50\u7f16\u53f7 {27} \u8d85\u51fa\u539f\u7248\u8303\u56f4\uff0c\u5df2\u8df3\u8fc7 {player.NickName}\u3002");
 			return 0;
 		}
 		service.SetPlayerData(player, data);
@@ -145,7 +145,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 					restored++;
 				}
 			}
-			Plugin.Log.LogInfo((object)$"[{"RollOfTheScout"}] \u4e07\u5723\u8282\uff1a\u5357\u74dc\u5934\u5df2\u5173\u95ed\uff0c\u5df2\u6062\u590d {restored} \u540d\u73a9\u5bb6\u7684\u539f\u672c\u5934\u9970\u3002");
+			Plugin.Log.LogInfo($"[{"RollOfTheScout"}] \u4e07\u5723\u8282\uff1a\u5357\u74dc\u5934\u5df2\u5173\u95ed\uff0c\u5df2\u6062\u590d {restored} \u540d\u73a9\u5bb6\u7684\u539f\u672c\u5934\u9970\u3002");
 		}
 		// This must run before ResetHalloweenHatSnapshots, because it reads the snapshots and
 		// returns early when they are empty.
@@ -257,7 +257,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		}
 		// The cooldown starts even when the hat was already the target value.
 		_halloweenHatShrugCooldownUntil[key] = Time.time + 30f;
-		Plugin.Log.LogInfo((object)("[RollOfTheScout] \u4e07\u5723\u8282\uff1a" + Nick(character) + " \u505a\u4e86\u803d\u80a9\u8868\u60c5\uff0c\u5934\u9970\u5df2\u5207\u6362\u4e3a" + (showingOriginal ? $"\u5357\u74dc\u5934\uff08{27}\uff09\u3002" : $"\u539f\u672c\u5e3d\u5b50\uff08{next}\uff09\u3002")));
+		Plugin.Log.LogInfo("[RollOfTheScout] \u4e07\u5723\u8282\uff1a" + Nick(character) + " \u505a\u4e86\u803d\u80a9\u8868\u60c5\uff0c\u5934\u9970\u5df2\u5207\u6362\u4e3a" + (showingOriginal ? $"\u5357\u74dc\u5934\uff08{27}\uff09\u3002" : $"\u539f\u672c\u5e3d\u5b50\uff08{next}\uff09\u3002"));
 	}
 
 	private static bool CanUseHalloweenHatTarget(Character c)
@@ -315,7 +315,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		}
 		catch (Exception ex)
 		{
-			Plugin.Log.LogWarning((object)("[RollOfTheScout] \u6253\u65ad\u6500\u722c\u65f6\u5f02\u5e38\uff1a" + ex.Message));
+			Plugin.Log.LogWarning("[RollOfTheScout] \u6253\u65ad\u6500\u722c\u65f6\u5f02\u5e38\uff1a" + ex.Message);
 		}
 		return pulled;
 	}
@@ -428,24 +428,24 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			// under the first one only.
 			if (IsTranscendent(c))
 			{
-				Plugin.Log.LogInfo((object)("[RollOfTheScout] \u8d85\u7136\u7269\u5916\uff1a" + Nick(c) + " \u514d\u75ab\u6f58\u591a\u62c9\u9b54\u76d2\u3002"));
+				Plugin.Log.LogInfo("[RollOfTheScout] \u8d85\u7136\u7269\u5916\uff1a" + Nick(c) + " \u514d\u75ab\u6f58\u591a\u62c9\u9b54\u76d2\u3002");
 				continue;
 			}
 			if (IsPandoraImmune(c))
 			{
-				Plugin.Log.LogInfo((object)("[RollOfTheScout] \u9876\u7ea7\u73a9\u5bb6\uff1a" + Nick(c) + " \u514d\u75ab\u6f58\u591a\u62c9\u9b54\u76d2\u3002"));
+				Plugin.Log.LogInfo("[RollOfTheScout] \u9876\u7ea7\u73a9\u5bb6\uff1a" + Nick(c) + " \u514d\u75ab\u6f58\u591a\u62c9\u9b54\u76d2\u3002");
 				continue;
 			}
 			if (IsMilesPandoraImmune(c))
 			{
-				Plugin.Log.LogInfo((object)("[RollOfTheScout] \u53d7\u8bc5\u6b8b\u9b42\uff1a" + Nick(c) + " \u514d\u75ab\u6f58\u591a\u62c9\u9b54\u76d2\u3002"));
+				Plugin.Log.LogInfo("[RollOfTheScout] \u53d7\u8bc5\u6b8b\u9b42\uff1a" + Nick(c) + " \u514d\u75ab\u6f58\u591a\u62c9\u9b54\u76d2\u3002");
 				continue;
 			}
 			GrantPandoraBox(c);
 			affected++;
 		}
 		string selfMoney = includeSelf ? "\u542b\u81ea\u8eab" : "\u4e0d\u542b\u81ea\u5df1";
-		Plugin.Log.LogInfo((object)$"[{"RollOfTheScout"}] \u6f58\u591a\u62c9\uff1a{Nick(pandora)} \u5bf9\u534a\u5f84 {radius:0.#} \u7c73\u5185\u7684 {affected} \u540d\u73a9\u5bb6\u65bd\u52a0\u4e86\u6f58\u591a\u62c9\u9b54\u76d2\uff08{selfMoney}\uff09\u3002");
+		Plugin.Log.LogInfo($"[{"RollOfTheScout"}] \u6f58\u591a\u62c9\uff1a{Nick(pandora)} \u5bf9\u534a\u5f84 {radius:0.#} \u7c73\u5185\u7684 {affected} \u540d\u73a9\u5bb6\u65bd\u52a0\u4e86\u6f58\u591a\u62c9\u9b54\u76d2\uff08{selfMoney}\uff09\u3002");
 	}
 
 	private void GrantPandoraBox(Character character)
@@ -467,7 +467,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			// Hunger and injury are passed negated, so positive config values reduce them.
 			HostApi.ApplyStatusPair(c, CharacterAfflictions.STATUSTYPE.Hunger, -hunger, CharacterAfflictions.STATUSTYPE.Injury, -heal);
 		}
-		Plugin.Log.LogInfo((object)string.Format("[{0}] \u9886\u88c5\u53f7\u53ec\uff1a{1} \u5f71\u54cd\u4e86 {2} \u540d\u89d2\u8272\u3002", "RollOfTheScout", leader.photonView.Owner.NickName, targets.Count));
+		Plugin.Log.LogInfo(string.Format("[{0}] \u9886\u88c5\u53f7\u53ec\uff1a{1} \u5f71\u54cd\u4e86 {2} \u540d\u89d2\u8272\u3002", "RollOfTheScout", leader.photonView.Owner.NickName, targets.Count));
 	}
 
 	private void DoInspireDrowsy(Character leader)
@@ -481,7 +481,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			HostApi.ApplyStatus(c, CharacterAfflictions.STATUSTYPE.Drowsy, -clear);
 		// Status amounts are multiplied by 100 for the log. A clear amount of 0.15 is logged as 15
 		// points.
-		Plugin.Log.LogInfo((object)string.Format("[{0}] \u9886\u88c5\u53f7\u53ec\u00b7\u6e05\u9192\uff1a{1} \u4e3a {2} \u540d\u89d2\u8272\u6e05\u9664\u56f0\u5026 {3:0.#} \u70b9\u3002", "RollOfTheScout", leader.photonView.Owner.NickName, targets.Count, clear * 100f));
+		Plugin.Log.LogInfo(string.Format("[{0}] \u9886\u88c5\u53f7\u53ec\u00b7\u6e05\u9192\uff1a{1} \u4e3a {2} \u540d\u89d2\u8272\u6e05\u9664\u56f0\u5026 {3:0.#} \u70b9\u3002", "RollOfTheScout", leader.photonView.Owner.NickName, targets.Count, clear * 100f));
 	}
 
 	private void DoAirdrop(Character logistician)
@@ -495,7 +495,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			// iteration and is not retried.
 			if (!HostApi.HasEmptyItemSlot(logistician))
 			{
-				Plugin.Log.LogInfo((object)("[RollOfTheScout] \u7d27\u6025\u7a7a\u6295\uff1a" + owner + " \u7684 3 \u4e2a\u7269\u54c1\u680f\u5df2\u6ee1\uff0c\u672c\u6b21\u4e0d\u53d1\u653e\u3002"));
+				Plugin.Log.LogInfo("[RollOfTheScout] \u7d27\u6025\u7a7a\u6295\uff1a" + owner + " \u7684 3 \u4e2a\u7269\u54c1\u680f\u5df2\u6ee1\uff0c\u672c\u6b21\u4e0d\u53d1\u653e\u3002");
 				break;
 			}
 			string pick = PickAirdropItem();
@@ -503,7 +503,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			{
 				if (HostApi.GiveItemToInventorySlots(logistician, pick, out var _))
 				{
-					Plugin.Log.LogInfo((object)("[RollOfTheScout] \u7d27\u6025\u7a7a\u6295\uff1a" + owner + " \u7684\u7269\u54c1\u680f\u83b7\u5f97 " + pick));
+					Plugin.Log.LogInfo("[RollOfTheScout] \u7d27\u6025\u7a7a\u6295\uff1a" + owner + " \u7684\u7269\u54c1\u680f\u83b7\u5f97 " + pick);
 				}
 			}
 		}
@@ -600,7 +600,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 				continue;
 			if (IsTranscendent(c))
 			{
-				Plugin.Log.LogInfo((object)("[RollOfTheScout] \u8d85\u7136\u7269\u5916\uff1a" + Nick(c) + " \u514d\u75ab\u4ea1\u7075\u5149\u73af\u4e2d\u6bd2\u3002"));
+				Plugin.Log.LogInfo("[RollOfTheScout] \u8d85\u7136\u7269\u5916\uff1a" + Nick(c) + " \u514d\u75ab\u4ea1\u7075\u5149\u73af\u4e2d\u6bd2\u3002");
 				continue;
 			}
 			HostApi.ApplyStatus(c, CharacterAfflictions.STATUSTYPE.Poison, humanPoison);
@@ -626,7 +626,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		}
 		if (n > 0)
 		{
-			Plugin.Log.LogInfo((object)string.Format("[{0}] \u4ea1\u7075\uff1a{1} \u7684\u5149\u73af\u4e3a\u534a\u5f84 {2:0.#} \u7c73\u5185 {3} \u540d\u9ab7\u9ac5\u73a9\u5bb6\u65bd\u52a0\u4e86\u65e0\u654c\uff08\u5976\u767d\u91d1\uff09\u3002", "RollOfTheScout", Nick(necromancer), radius, n));
+			Plugin.Log.LogInfo(string.Format("[{0}] \u4ea1\u7075\uff1a{1} \u7684\u5149\u73af\u4e3a\u534a\u5f84 {2:0.#} \u7c73\u5185 {3} \u540d\u9ab7\u9ac5\u73a9\u5bb6\u65bd\u52a0\u4e86\u65e0\u654c\uff08\u5976\u767d\u91d1\uff09\u3002", "RollOfTheScout", Nick(necromancer), radius, n));
 		}
 	}
 
@@ -643,7 +643,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			return;
 		HostApi.ApplyStatus(holder, CharacterAfflictions.STATUSTYPE.Injury, injure);
 		// Injury is logged multiplied by 100, so 0.05 shows as +5.
-		Plugin.Log.LogInfo((object)string.Format("[{0}] 不屑：{1} 用抓钩钩到了玩家，自身损伤 +{2:0.#}。", "RollOfTheScout", Nick(holder), injure * 100f));
+		Plugin.Log.LogInfo(string.Format("[{0}] 不屑：{1} 用抓钩钩到了玩家，自身损伤 +{2:0.#}。", "RollOfTheScout", Nick(holder), injure * 100f));
 	}
 
 	private void ShowToast(string text)

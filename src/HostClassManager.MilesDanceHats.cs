@@ -435,7 +435,7 @@ namespace RollOfTheScout
             for (int i = 0; i < all.Count; i++)
             {
                 Character character = all[i];
-                if (character == null || ((Photon.Pun.MonoBehaviourPun)character).photonView == null)
+                if (character == null || character.photonView == null)
                 {
                     continue;
                 }
@@ -626,11 +626,11 @@ namespace RollOfTheScout
             for (int i = 0; i < characters.Count; i++)
             {
                 Character character = characters[i];
-                if (character == null || ((Photon.Pun.MonoBehaviourPun)character).photonView == null)
+                if (character == null || character.photonView == null)
                 {
                     continue;
                 }
-                Player owner = ((Photon.Pun.MonoBehaviourPun)character).photonView.Owner;
+                Player owner = character.photonView.Owner;
                 if (owner == null)
                 {
                     continue;
@@ -729,7 +729,7 @@ namespace RollOfTheScout
                 }
                 else if (_avatarOriginals.ContainsKey(id))
                 {
-                    RevertAvatar(id, ((Photon.Pun.MonoBehaviourPun)character).photonView.Owner, Nick(character), service);
+                    RevertAvatar(id, character.photonView.Owner, Nick(character), service);
                 }
             }
         }
@@ -916,7 +916,7 @@ namespace RollOfTheScout
                     {
                         continue;
                     }
-                    Player p = ((MonoBehaviourPun)c).photonView.Owner;
+                    Player p = c.photonView.Owner;
                     string k = HalloweenKeyOf(p);
                     // Players are keyed by HalloweenKeyOf, so each player is handled once even
                     // with several characters. A null key is skipped.
@@ -950,7 +950,7 @@ namespace RollOfTheScout
                     {
                         continue;
                     }
-                    Player p = ((MonoBehaviourPun)c).photonView.Owner;
+                    Player p = c.photonView.Owner;
                     string k = HalloweenKeyOf(p);
                     if (k == null || !_halloweenHatSeenKeys.Add(k))
                     {
