@@ -220,7 +220,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		if (key == null)
 			return;
 		// Per-player cooldown. A shrug within 30 s of the last accepted one is ignored.
-		if (_halloweenHatShrugCooldownUntil.TryGetValue(key, out var notReady) && Time.time < notReady)
+		if (_halloweenHatShrugCooldownUntil.TryGetValue(key, out var cooldownUntil) && Time.time < cooldownUntil)
 			return;
 		if (!_halloweenHatSnapshots.TryGetValue(key, out var snap) || snap == null)
 			return;
@@ -444,8 +444,8 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			GrantPandoraBox(c);
 			affected++;
 		}
-		string selfMoney = includeSelf ? "\u542b\u81ea\u8eab" : "\u4e0d\u542b\u81ea\u5df1";
-		Plugin.Log.LogInfo($"[{"RollOfTheScout"}] \u6f58\u591a\u62c9\uff1a{Nick(pandora)} \u5bf9\u534a\u5f84 {radius:0.#} \u7c73\u5185\u7684 {affected} \u540d\u73a9\u5bb6\u65bd\u52a0\u4e86\u6f58\u591a\u62c9\u9b54\u76d2\uff08{selfMoney}\uff09\u3002");
+		string selfNote = includeSelf ? "\u542b\u81ea\u8eab" : "\u4e0d\u542b\u81ea\u5df1";
+		Plugin.Log.LogInfo($"[{"RollOfTheScout"}] \u6f58\u591a\u62c9\uff1a{Nick(pandora)} \u5bf9\u534a\u5f84 {radius:0.#} \u7c73\u5185\u7684 {affected} \u540d\u73a9\u5bb6\u65bd\u52a0\u4e86\u6f58\u591a\u62c9\u9b54\u76d2\uff08{selfNote}\uff09\u3002");
 	}
 
 	private void GrantPandoraBox(Character character)

@@ -37,8 +37,8 @@ namespace RollOfTheScout
                     continue;
                 }
 
-                string steamId = _ledger.IdOf(character);
-                if (string.IsNullOrEmpty(steamId))
+                string id = _ledger.IdOf(character);
+                if (string.IsNullOrEmpty(id))
                 {
                     continue;
                 }
@@ -47,20 +47,20 @@ namespace RollOfTheScout
                 float record;
                 // On the first sighting the current level becomes the record and nothing is
                 // enforced this tick.
-                if (!_milesCurseRecord.TryGetValue(steamId, out record))
+                if (!_milesCurseRecord.TryGetValue(id, out record))
                 {
-                    _milesCurseRecord[steamId] = status;
+                    _milesCurseRecord[id] = status;
                     continue;
                 }
 
                 // The record is the curse level the host defends. Only an authorised reduction or
                 // an allow window may lower it. A rise above the tolerance always raises it.
                 float allowUntil;
-                if (_milesCurseReducePending.Contains(steamId))
+                if (_milesCurseReducePending.Contains(id))
                 {
                     // 已授权的降低：记录跟随下降；观察值高于上次观察时，按差值抬高记录。
                     float lastObserved;
-                    _milesCurseReduceLastObserved.TryGetValue(steamId, out lastObserved);
+                    _milesCurseReduceLastObserved.TryGetValue(id, out lastObserved);
                     // The tolerance 0.0125 is on the 0..1 curse scale, shown as 1.25 in the log.
                     // With no stored observation, lastObserved is 0.
                     if (status > lastObserved + 0.0125f)
@@ -68,49 +68,49 @@ namespace RollOfTheScout
                         // Example: record 0.40, last observed 0.30, now 0.35. The record becomes
                         // 0.45, so a rise in mid-reduction is not lost, and the check below then
                         // drops the record to 0.35 and ends the pending state.
-                        _milesCurseRecord[steamId] = Mathf.Clamp01(record + (status - lastObserved));
-                        record = _milesCurseRecord[steamId];
+                        _milesCurseRecord[id] = Mathf.Clamp01(record + (status - lastObserved));
+                        record = _milesCurseRecord[id];
                     }
                     if (status <= record + 0.0125f)
                     {
-                        _milesCurseRecord[steamId] = status;
-                        _milesCurseReducePending.Remove(steamId);
-                        _milesCurseReduceLastObserved.Remove(steamId);
+                        _milesCurseRecord[id] = status;
+                        _milesCurseReducePending.Remove(id);
+                        _milesCurseReduceLastObserved.Remove(id);
                     }
                     else
                     {
-                        _milesCurseReduceLastObserved[steamId] = status;
+                        _milesCurseReduceLastObserved[id] = status;
                     }
-                    ResetMilesCurseFixState(steamId);
+                    ResetMilesCurseFixState(id);
                 }
-                else if (_milesCurseAllowUntil.TryGetValue(steamId, out allowUntil) && Time.time < allowUntil)
+                else if (_milesCurseAllowUntil.TryGetValue(id, out allowUntil) && Time.time < allowUntil)
                 {
                     // 授权窗口内：记录只跟随降低。
-                    if (status <= record + 0.0125f) _milesCurseRecord[steamId] = status;
-                    ResetMilesCurseFixState(steamId);
+                    if (status <= record + 0.0125f) _milesCurseRecord[id] = status;
+                    ResetMilesCurseFixState(id);
                 }
                 else if (status > record + 0.0125f)
                 {
                     // 诅咒上升：记录跟随到新值，后续外部降低即可恢复到该值。
-                    _milesCurseRecord[steamId] = status;
-                    ResetMilesCurseFixState(steamId);
+                    _milesCurseRecord[id] = status;
+                    ResetMilesCurseFixState(id);
                 }
                 else if (status < record - 0.0125f)
                 {
                     float retryAt;
-                    if (_milesCurseFixNext.TryGetValue(steamId, out retryAt) && Time.time < retryAt)
+                    if (_milesCurseFixNext.TryGetValue(id, out retryAt) && Time.time < retryAt)
                     {
                         continue;
                     }
 
                     HostApi.SetStatusAbsolute(character, CharacterAfflictions.STATUSTYPE.Curse, record);
                     int tries;
-                    _milesCurseFixTries.TryGetValue(steamId, out tries);
+                    _milesCurseFixTries.TryGetValue(id, out tries);
                     tries++;
-                    _milesCurseFixTries[steamId] = tries;
+                    _milesCurseFixTries[id] = tries;
                     // Tries 1 to 3 use the fast retry delay. Later tries use the slow one, until a
                     // rise, an allow window or a pending reduction resets the counters.
-                    _milesCurseFixNext[steamId] = Time.time + (tries <= 3 ? MilesCurseFastRetrySeconds : MilesCurseSlowRetrySeconds);
+                    _milesCurseFixNext[id] = Time.time + (tries <= 3 ? MilesCurseFastRetrySeconds : MilesCurseSlowRetrySeconds);
                     // Logs on tries 1, 2, 4, 8, 12 and so on, so that a steady tug-of-war does not
                     // flood the log.
                     if (tries <= 2 || (tries % 4) == 0)
@@ -191,8 +191,8 @@ namespace RollOfTheScout
                     {
                         continue;
                     }
-                    string mid = _ledger.IdOf(miles);
-                    if (string.IsNullOrEmpty(mid))
+                    string milesId = _ledger.IdOf(miles);
+                    if (string.IsNullOrEmpty(milesId))
                     {
                         continue;
                     }
@@ -200,21 +200,21 @@ namespace RollOfTheScout
                     // The cooldown is per Miles player and is started before the teleport. With
                     // several players downed in one poll, a cooldown above zero lets each Miles
                     // answer only the first. A cooldown of 0 writes no entry.
-                    if (cooldown > 0f && _milesRuleZeroCooldownUntil.TryGetValue(mid, out until) && Time.time < until)
+                    if (cooldown > 0f && _milesRuleZeroCooldownUntil.TryGetValue(milesId, out until) && Time.time < until)
                     {
                         continue;
                     }
                     if (cooldown > 0f)
                     {
-                        _milesRuleZeroCooldownUntil[mid] = Time.time + cooldown;
+                        _milesRuleZeroCooldownUntil[milesId] = Time.time + cooldown;
                     }
 
-                    string earId = ModConfig.MilesSoul.RuleZeroInvincibleItem.Value;
-                    if (!string.IsNullOrEmpty(earId))
+                    string invincibleItem = ModConfig.MilesSoul.RuleZeroInvincibleItem.Value;
+                    if (!string.IsNullOrEmpty(invincibleItem))
                     {
                         // Invincibility is granted before the warp, so it is in place when the
                         // Miles player arrives.
-                        FeedTransientItem(miles, earId, "零号守则");
+                        FeedTransientItem(miles, invincibleItem, "零号守则");
                     }
                     miles.photonView.RPC("WarpPlayerRPC", RpcTarget.All, downed.Center, false);
                     Plugin.Log.LogInfo("[RollOfTheScout] 零号守则：" + Nick(downed) + " 昏迷，" + Nick(miles) + " 获得无敌并传送至其身边。");
@@ -904,7 +904,7 @@ namespace RollOfTheScout
             // The per-activation state is cleared so that every run starts with everyone in the
             // pumpkin hat.
             _halloweenHatShrugCooldownUntil.Clear(); // 每轮开启时清空耸肩冷却
-            int hideApplied = 0;
+            int forcedCount = 0;
             _halloweenHatSeenKeys.Clear();
             List<Character> active = Character.AllCharacters;
             if (active != null)
@@ -924,11 +924,11 @@ namespace RollOfTheScout
                     {
                         continue;
                     }
-                    hideApplied += ForcePumpkinHat(service, p, k);
+                    forcedCount += ForcePumpkinHat(service, p, k);
                 }
             }
             PruneHalloweenHatEntries();
-            Plugin.Log.LogInfo("[RollOfTheScout] 万圣节：南瓜头已开启，本帧改写 " + hideApplied + " 名玩家的头饰（含机场大厅）。");
+            Plugin.Log.LogInfo("[RollOfTheScout] 万圣节：南瓜头已开启，本帧改写 " + forcedCount + " 名玩家的头饰（含机场大厅）。");
         }
 
         /// <summary>开启期间每秒一次：复查是否被外部覆盖。</summary>

@@ -558,9 +558,9 @@ public sealed partial class HostClassManager
         else if (req.Kind == TransientKind.InfiniteStamina
                  && ModConfig.StandardBearer.StaminaDrowsyClearAmount.Value > 0f)
         {
-            var sCharId = _ledger.IdOf(character);
-            if (!string.IsNullOrEmpty(sCharId))
-                _staminaDrowsyWatches[sCharId] = new StaminaDrowsyWatch { Character = character, Reason = reason };
+            var id = _ledger.IdOf(character);
+            if (!string.IsNullOrEmpty(id))
+                _staminaDrowsyWatches[id] = new StaminaDrowsyWatch { Character = character, Reason = reason };
         }
         switch (req.Kind)
         {
@@ -668,14 +668,14 @@ public sealed partial class HostClassManager
                     if (IsDead(c)) continue;
                     if (_ledger.GetClass(c) == ClassType.MilesSoul)
                     {
-                        var mCharId = _ledger.IdOf(c);
-                        if (!string.IsNullOrEmpty(mCharId))
+                        var milesId = _ledger.IdOf(c);
+                        if (!string.IsNullOrEmpty(milesId))
                         {
                             // The curse allowance lasts until 1 s after this effect ends. Max
                             // keeps a longer window already granted by another effect.
                             float until = fx.EndAt + 1f;
-                            _milesCurseAllowUntil.TryGetValue(mCharId, out var curU);
-                            _milesCurseAllowUntil[mCharId] = Mathf.Max(curU, until);
+                            _milesCurseAllowUntil.TryGetValue(milesId, out var currentUntil);
+                            _milesCurseAllowUntil[milesId] = Mathf.Max(currentUntil, until);
                         }
                     }
                     // Deltas are indexed by status slot. Only MageCurableIndices get -Amount, and
