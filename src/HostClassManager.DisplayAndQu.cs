@@ -457,7 +457,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback {
     void IOnEventCallback.OnEvent(EventData photonEvent) {
         // Only custom event code 197 is handled here; any other event code is left to other
         // listeners.
-        if (photonEvent == null || photonEvent.Code != 197) {
+        if (photonEvent == null || photonEvent.Code != ClassDisplayNet.EventCode) {
             return;
         }
 
@@ -534,12 +534,12 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback {
             } else if (contentType == 2) {
                 // At most 5 toasts, with the oldest dropped first. _toasts and _toastExpiries are
                 // parallel lists and must be added to and removed from at the same index.
-                if (_toasts.Count >= 5) {
+                if (_toasts.Count >= ToastMaxCount) {
                     _toasts.RemoveAt(0);
                     _toastExpiries.RemoveAt(0);
                 }
                 _toasts.Add(data);
-                _toastExpiries.Add(Time.time + 8f);
+                _toastExpiries.Add(Time.time + ToastDuration);
                 // The version bump lets the native overlay notice that the toast list changed.
                 _toastVersion++;
             }

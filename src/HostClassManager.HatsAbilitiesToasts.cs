@@ -55,10 +55,10 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		{
 			// During the grace window the snapshot follows the latest hat that isn't 27, so a hat
 			// change right after joining is still recorded as the original.
-			if (d.currentHat != 27)
+			if (d.currentHat != HalloweenPumpkinHatId)
 				snap.Hat = d.currentHat;
 			// Three-second grace period: a player first seen at t=10 is not switched before t=13.
-			if (Time.time < snap.FirstSeenAt + 3f)
+			if (Time.time < snap.FirstSeenAt + HalloweenHatRecordGraceSeconds)
 				return 0;
 			snap.Frozen = true;
 		}
@@ -66,19 +66,19 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		// so there is always a real hat to restore.
 		if (snap.Hat < 0)
 		{
-			if (d.currentHat == 27)
+			if (d.currentHat == HalloweenPumpkinHatId)
 				return 0;
 			snap.Hat = d.currentHat;
 		}
-		if (d.currentHat == 27)
+		if (d.currentHat == HalloweenPumpkinHatId)
 			return 0;
 		// CorrectValues may reset an out-of-range hat. Reading the value back shows whether 27
 		// survived, and nothing is saved or announced if it did not.
-		d.currentHat = 27;
+		d.currentHat = HalloweenPumpkinHatId;
 		d.CorrectValues();
-		if (d.currentHat != 27)
+		if (d.currentHat != HalloweenPumpkinHatId)
 		{
-			Plugin.Log.LogWarning($"[{"RollOfTheScout"}] \u4e07\u5723\u8282\uff1a\u5e3d\u5b50\u7f16\u53f7 {27} \u8d85\u51fa\u539f\u7248\u8303\u56f4\uff0c\u5df2\u8df3\u8fc7 {player.NickName}\u3002");
+			Plugin.Log.LogWarning($"[{"RollOfTheScout"}] \u4e07\u5723\u8282\uff1a\u5e3d\u5b50\u7f16\u53f7 {HalloweenPumpkinHatId} \u8d85\u51fa\u539f\u7248\u8303\u56f4\uff0c\u5df2\u8df3\u8fc7 {player.NickName}\u3002");
 			return 0;
 		}
 		service.SetPlayerData(player, data);
@@ -237,7 +237,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		int next;
 		if (showingOriginal)
 		{
-			next = 27;
+			next = HalloweenPumpkinHatId;
 			_halloweenHatShowingOriginal.Remove(key);
 		}
 		else
@@ -256,8 +256,8 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			service.SetPlayerData(snap.Player, data);
 		}
 		// The cooldown starts even when the hat was already the target value.
-		_halloweenHatShrugCooldownUntil[key] = Time.time + 30f;
-		Plugin.Log.LogInfo("[RollOfTheScout] \u4e07\u5723\u8282\uff1a" + Nick(character) + " \u505a\u4e86\u803d\u80a9\u8868\u60c5\uff0c\u5934\u9970\u5df2\u5207\u6362\u4e3a" + (showingOriginal ? $"\u5357\u74dc\u5934\uff08{27}\uff09\u3002" : $"\u539f\u672c\u5e3d\u5b50\uff08{next}\uff09\u3002"));
+		_halloweenHatShrugCooldownUntil[key] = Time.time + HalloweenHatShrugCooldownSeconds;
+		Plugin.Log.LogInfo("[RollOfTheScout] \u4e07\u5723\u8282\uff1a" + Nick(character) + " \u505a\u4e86\u803d\u80a9\u8868\u60c5\uff0c\u5934\u9970\u5df2\u5207\u6362\u4e3a" + (showingOriginal ? $"\u5357\u74dc\u5934\uff08{HalloweenPumpkinHatId}\uff09\u3002" : $"\u539f\u672c\u5e3d\u5b50\uff08{next}\uff09\u3002"));
 	}
 
 	private static bool CanUseHalloweenHatTarget(Character c)
@@ -738,13 +738,13 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 			return;
 		// Holds at most five toasts. The oldest is dropped first, and the two lists must stay
 		// index-aligned.
-		if (_toasts.Count >= 5)
+		if (_toasts.Count >= ToastMaxCount)
 		{
 			_toasts.RemoveAt(0);
 			_toastExpiries.RemoveAt(0);
 		}
 		_toasts.Add(text);
-		_toastExpiries.Add(Time.time + 8f);
+		_toastExpiries.Add(Time.time + ToastDuration);
 		// The version counter rises on every add or expiry, signalling that the toast list
 		// changed.
 		_toastVersion++;
@@ -786,7 +786,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		}
 		else if (down)
 		{
-			_classListPressUntil = Time.time + 5f;
+			_classListPressUntil = Time.time + ClassListPressDuration;
 		}
 	}
 

@@ -110,7 +110,7 @@ namespace RollOfTheScout
                     _milesCurseFixTries[id] = tries;
                     // Tries 1 to 3 use the fast retry delay. Later tries use the slow one, until a
                     // rise, an allow window or a pending reduction resets the counters.
-                    _milesCurseFixNext[id] = Time.time + (tries <= 3 ? MilesCurseFastRetrySeconds : MilesCurseSlowRetrySeconds);
+                    _milesCurseFixNext[id] = Time.time + (tries <= MilesCurseFastRetryCount ? MilesCurseFastRetrySeconds : MilesCurseSlowRetrySeconds);
                     // Logs on tries 1, 2, 4, 8, 12 and so on, so that a steady tug-of-war does not
                     // flood the log.
                     if (tries <= 2 || (tries % 4) == 0)
@@ -870,7 +870,7 @@ namespace RollOfTheScout
                     return;
                 }
                 // 切换生效：冷却从此刻开始
-                _halloweenHatNextToggleAt = now + 60f;
+                _halloweenHatNextToggleAt = now + HalloweenHatToggleCooldownSeconds;
                 if (want)
                 {
                     ApplyHalloweenHats();

@@ -111,7 +111,7 @@ public sealed partial class HostClassManager
             if (!HostApi.IsInventoryReady(c)) continue;
             int tries = _initialAttempts.TryGetValue(id, out var t) ? t : 0;
             // After 5 polls that fell short, this character is no longer attempted.
-            if (tries >= 5) continue;
+            if (tries >= MaxGrantAttempts) continue;
             _initialGrantGiven.TryGetValue(id, out int granted);
             for (int i = granted; i < perCook; i++)
                 if (GrantStove(c, "自带厨具")) granted++;
@@ -139,7 +139,7 @@ public sealed partial class HostClassManager
             // Skip if the inventory isn't wired up yet; next poll retries (cap at 5).
             if (!HostApi.IsInventoryReady(c)) continue;
             int tries = _levelGrantAttempts.TryGetValue(id, out var t) ? t : 0;
-            if (tries >= 5) continue;
+            if (tries >= MaxGrantAttempts) continue;
             _levelGrantGiven.TryGetValue(id, out int granted);
             for (int i = granted; i < perCook; i++)
                 if (GrantStove(c, "后勤保障")) granted++;
@@ -524,7 +524,7 @@ public sealed partial class HostClassManager
     private void DrainTransientFeeds()
     {
         // At most 3 feeds are executed per call, which spreads the spawning work out.
-        for (int i = 0; i < 3 && _transientFeeds.Count > 0; i++)
+        for (int i = 0; i < TransientFeedsPerFrame && _transientFeeds.Count > 0; i++)
             ExecuteTransientFeed(_transientFeeds.Dequeue());
     }
 
@@ -680,7 +680,7 @@ public sealed partial class HostClassManager
                     }
                     // Deltas are indexed by status slot. Only MageCurableIndices get -Amount, and
                     // every other status is sent as 0, so it stays unchanged.
-                    var cleanseDeltas = new float[15];
+                    var cleanseDeltas = new float[HostApi.StatusArrayLength];
                     foreach (int idx in MageCurableIndices) cleanseDeltas[idx] = -fx.Amount;
                     HostApi.SendStatuses(c, cleanseDeltas);
                     n++;
