@@ -84,8 +84,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback {
 
         string introTitle;
         List<string> introLines;
-        int localCode = LocalClassCode();
-        if (TryBuildClassIntro(localCode, out introTitle, out introLines)) {
+        if (TryBuildClassIntro(LocalClassCode(), out introTitle, out introLines)) {
             PeakNativeUi.NativeOverlay.SetClassIntro(introTitle, introLines, true, _classIntroVersion);
         } else {
             PeakNativeUi.NativeOverlay.SetClassIntroHidden();

@@ -357,10 +357,9 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		{
 			if (_ledger.GetClass(c) != ClassType.Scout || IsDead(c))
 				continue;
-			int t = ScoutCompanyTier(c, radius);
 			// Only scouts whose tier matches exactly are affected, so one call per tier gives each
 			// tier its own rate and amount.
-			if (t == tier)
+			if (ScoutCompanyTier(c, radius) == tier)
 				HostApi.ApplyStatus(c, type, amount);
 		}
 	}
@@ -377,8 +376,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		{
 			if (_ledger.GetClass(c) != ClassType.Scout || IsDead(c))
 				continue;
-			int t = ScoutCompanyTier(c, radius);
-			if (t == tier)
+			if (ScoutCompanyTier(c, radius) == tier)
 				HostApi.BoostExtraStamina(c, amount);
 		}
 	}
@@ -395,8 +393,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		{
 			if (_ledger.GetClass(c) != ClassType.Scout || IsDead(c))
 				continue;
-			int t = ScoutCompanyTier(c, radius);
-			if (t == tier)
+			if (ScoutCompanyTier(c, radius) == tier)
 				HostApi.ApplyStatusPair(c, typeA, amountA, typeB, amountB);
 		}
 	}
