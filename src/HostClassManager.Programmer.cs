@@ -19,18 +19,18 @@ namespace RollOfTheScout
 				this._programmerCleanTimer = 0f;
 				return;
 			}
-			float num = ModConfig.Programmer.CheatCleanIntervalSeconds.Value;
+			float interval = ModConfig.Programmer.CheatCleanIntervalSeconds.Value;
 			// Abs makes the sign in the config irrelevant. The amount is always negated when
 			// applied, so it only reduces a status.
-			float num2 = Mathf.Abs(ModConfig.Programmer.CheatCleanAmount.Value);
+			float amount = Mathf.Abs(ModConfig.Programmer.CheatCleanAmount.Value);
 			// A non-positive interval or amount turns the cleanup off and keeps the timer at zero.
-			if (num <= 0f || num2 <= 0f)
+			if (interval <= 0f || amount <= 0f)
 			{
 				this._programmerCleanTimer = 0f;
 				return;
 			}
 			this._programmerCleanTimer += dt;
-			if (this._programmerCleanTimer < num)
+			if (this._programmerCleanTimer < interval)
 			{
 				return;
 			}
@@ -38,7 +38,7 @@ namespace RollOfTheScout
 			// dropped and at most one cleanup runs per call.
 			this._programmerCleanTimer = 0f;
 			// A negative radius is treated as zero.
-			float num3 = Mathf.Max(0f, ModConfig.Programmer.CheatSoloRadius.Value);
+			float radius = Mathf.Max(0f, ModConfig.Programmer.CheatSoloRadius.Value);
 			List<CharacterAfflictions.STATUSTYPE> programmerStatusTypes = this.GetProgrammerStatusTypes();
 			// With no usable status types, the timer has still been reset, so the next attempt
 			// waits a full interval.
@@ -48,32 +48,32 @@ namespace RollOfTheScout
 			}
 			foreach (Character character in characters)
 			{
-				if (!(this._ledger.GetClass(character) != ClassType.Programmer))
+				if (this._ledger.GetClass(character) == ClassType.Programmer)
 				{
 					if (!HostClassManager.IsDead(character))
 					{
-						if (!HasOtherPlayerWithin(character, num3))
+						if (!HasOtherPlayerWithin(character, radius))
 						{
-							List<CharacterAfflictions.STATUSTYPE> list = new List<CharacterAfflictions.STATUSTYPE>();
-							foreach (CharacterAfflictions.STATUSTYPE statustype in programmerStatusTypes)
+							List<CharacterAfflictions.STATUSTYPE> present = new List<CharacterAfflictions.STATUSTYPE>();
+							foreach (CharacterAfflictions.STATUSTYPE type in programmerStatusTypes)
 							{
-								if (HostApi.GetStatus(character, statustype) > 0f)
+								if (HostApi.GetStatus(character, type) > 0f)
 								{
-									list.Add(statustype);
+									present.Add(type);
 								}
 							}
-							if (list.Count != 0)
+							if (present.Count != 0)
 							{
-								CharacterAfflictions.STATUSTYPE statustype2 = list[UnityEngine.Random.Range(0, list.Count)];
-								HostApi.ApplyStatus(character, statustype2, -num2);
+								CharacterAfflictions.STATUSTYPE picked = present[UnityEngine.Random.Range(0, present.Count)];
+								HostApi.ApplyStatus(character, picked, -amount);
 								// Statuses are on a 0–1 scale and logged as points. For example,
 								// an amount of 0.05 is logged as 5.
 								Plugin.Log.LogInfo(string.Format("[RollOfTheScout] 开挂·无队友：{0} 半径 {1:0.#} 米内无其他玩家，随机削减「{2}」{3:0.#} 点。", new object[]
 								{
 									HostClassManager.Nick(character),
-									num3,
-									statustype2,
-									num2 * 100f
+									radius,
+									picked,
+									amount * 100f
 								}));
 							}
 						}
