@@ -95,8 +95,8 @@ namespace RollOfTheScout
 				this._programmerCopyTimer = 0f;
 				return;
 			}
-			float num = ModConfig.Programmer.CheatCopyIntervalSeconds.Value;
-			if (num <= 0f)
+			float interval = ModConfig.Programmer.CheatCopyIntervalSeconds.Value;
+			if (interval <= 0f)
 			{
 				if (this._programmerCopies.Count > 0)
 				{
@@ -106,7 +106,7 @@ namespace RollOfTheScout
 				return;
 			}
 			this._programmerCopyTimer += dt;
-			if (this._programmerCopyTimer < num)
+			if (this._programmerCopyTimer < interval)
 			{
 				return;
 			}
@@ -122,9 +122,9 @@ namespace RollOfTheScout
 				{
 					if (!HostClassManager.IsDead(character))
 					{
-						string text = this._ledger.IdOf(character);
+						string id = this._ledger.IdOf(character);
 						// Copies are keyed by ledger id, so a Programmer without one gets no copy.
-						if (!string.IsNullOrEmpty(text))
+						if (!string.IsNullOrEmpty(id))
 						{
 							// Copying needs the player to be free of every configured clean
 							// status. An empty status list counts as no ailments.
@@ -136,72 +136,72 @@ namespace RollOfTheScout
 								}
 								else
 								{
-									List<Character> list = new List<Character>();
-									foreach (Character character2 in characters)
+									List<Character> sources = new List<Character>();
+									foreach (Character other in characters)
 									{
 										// Sources exclude the Programmer itself, dead players,
 										// characters with no PhotonView, players with no class,
 										// other Programmers, and classes with no copy pool.
-										if (!(character2 == null) && !(character2 == character) && !(character2.photonView == null) && !HostClassManager.IsDead(character2))
+										if (other != null && other != character && other.photonView != null && !HostClassManager.IsDead(other))
 										{
-											ClassType classType = this._ledger.GetClass(character2);
+											ClassType classType = this._ledger.GetClass(other);
 											if (classType != ClassType.None && classType != ClassType.Programmer)
 											{
 												if (HostClassManager.HasObtainableProgrammerCopyEffect(classType))
 												{
-													list.Add(character2);
+													sources.Add(other);
 												}
 											}
 										}
 									}
-									if (list.Count != 0)
+									if (sources.Count != 0)
 									{
-										Character character3 = list[UnityEngine.Random.Range(0, list.Count)];
-										ClassType classType2 = this._ledger.GetClass(character3);
-										if (classType2 != ClassType.None)
+										Character source = sources[UnityEngine.Random.Range(0, sources.Count)];
+										ClassType sourceClass = this._ledger.GetClass(source);
+										if (sourceClass != ClassType.None)
 										{
-											string value = HostClassManager.PickProgrammerCopyEffect(classType2);
-											if (!string.IsNullOrEmpty(value))
+											string effect = HostClassManager.PickProgrammerCopyEffect(sourceClass);
+											if (!string.IsNullOrEmpty(effect))
 											{
-												string text2 = HostClassManager.ProgrammerCopyRefreshKind(classType2, value);
+												string refreshKind = HostClassManager.ProgrammerCopyRefreshKind(sourceClass, effect);
 												// A duration of zero or less stores RefreshUntil as
 												// -1, which turns off periodic reapplying for this
 												// copy.
-												float num2 = Mathf.Max(0f, ModConfig.Programmer.CheatCopyDurationSeconds.Value);
+												float duration = Mathf.Max(0f, ModConfig.Programmer.CheatCopyDurationSeconds.Value);
 												// An interval above zero sends
 												// ApplyProgrammerCopyEffect down the timer path
 												// instead of the one-shot switch. With zero,
 												// NextTickAt is float.MaxValue, so
 												// TickProgrammerCopyTimers never fires for it.
-												float num3 = HostClassManager.ProgrammerCopyTimerInterval(classType2, value);
+												float timerInterval = HostClassManager.ProgrammerCopyTimerInterval(sourceClass, effect);
 												HostClassManager.ProgrammerCopy programmerCopy = new HostClassManager.ProgrammerCopy
 												{
-													SourceClass = classType2,
-													Effect = value,
+													SourceClass = sourceClass,
+													Effect = effect,
 													Target = character,
-													Interval = num3,
-													NextTickAt = ((num3 > 0f) ? (Time.time + num3) : float.MaxValue),
-													RefreshUntil = ((num2 > 0f) ? (Time.time + num2) : -1f),
-													RefreshKind = text2,
-													NextReapplyAt = Time.time + HostClassManager.ProgrammerCopyRefreshCadence(text2)
+													Interval = timerInterval,
+													NextTickAt = ((timerInterval > 0f) ? (Time.time + timerInterval) : float.MaxValue),
+													RefreshUntil = ((duration > 0f) ? (Time.time + duration) : -1f),
+													RefreshKind = refreshKind,
+													NextReapplyAt = Time.time + HostClassManager.ProgrammerCopyRefreshCadence(refreshKind)
 												};
 												// The record must be stored before it is applied.
 												// The item and backpack helpers find it through
 												// GetActiveProgrammerCopy to record ground spawns
 												// and an equipped backpack. If they can't find it,
 												// those would never be undone.
-												this._programmerCopies[text] = programmerCopy;
+												this._programmerCopies[id] = programmerCopy;
 												this.ApplyProgrammerCopyEffect(character, programmerCopy);
 												Plugin.Log.LogInfo(string.Concat(new string[]
 												{
 													"[RollOfTheScout] 开挂·复制：",
 													HostClassManager.Nick(character),
 													" 无任何负面状态，复制在场玩家 ",
-													HostClassManager.Nick(character3),
+													HostClassManager.Nick(source),
 													" 的职业「",
-													ClassLedger.Describe(classType2),
+													ClassLedger.Describe(sourceClass),
 													"」随机效果【",
-													value,
+													effect,
 													"】，立即给予并持续到下一次检测。"
 												}));
 												// The toast shows English and Chinese in one
@@ -213,15 +213,15 @@ namespace RollOfTheScout
 														"【Cheat 开挂】: Programmer ",
 														HostClassManager.Nick(character),
 														" copied \"",
-														ClassLedger.DescribeEnglish(classType2),
+														ClassLedger.DescribeEnglish(sourceClass),
 														"\" 【",
-														value,
+														effect,
 														"】\n【开挂】：程序员 ",
 														HostClassManager.Nick(character),
 														" 获得“",
-														ClassLedger.Describe(classType2),
+														ClassLedger.Describe(sourceClass),
 														"”【",
-														value,
+														effect,
 														"】效果"
 													}));
 												}
