@@ -243,33 +243,33 @@ namespace RollOfTheScout
 				return;
 			}
 			float time = Time.time;
-			List<string> list = null;
-			foreach (KeyValuePair<string, HostClassManager.ProgrammerCopy> keyValuePair in this._programmerCopies)
+			List<string> stale = null;
+			foreach (KeyValuePair<string, HostClassManager.ProgrammerCopy> pair in this._programmerCopies)
 			{
-				HostClassManager.ProgrammerCopy value = keyValuePair.Value;
-				Character target = value.Target;
+				HostClassManager.ProgrammerCopy rec = pair.Value;
+				Character target = rec.Target;
 				// A missing, dead or reclassed target still gets its cleanup attempted. The entry
 				// is then dropped either way.
 				if (target == null || target.photonView == null || this._ledger.GetClass(target) != ClassType.Programmer || HostClassManager.IsDead(target))
 				{
-					this.CleanupProgrammerCopy(value, "目标失效");
-					if (list == null)
+					this.CleanupProgrammerCopy(rec, "目标失效");
+					if (stale == null)
 					{
-						list = new List<string>();
+						stale = new List<string>();
 					}
-					list.Add(keyValuePair.Key);
+					stale.Add(pair.Key);
 				}
-				else if (value.RefreshKind != null && !(value.RefreshUntil <= 0f) && !(time >= value.RefreshUntil) && !(time < value.NextReapplyAt))
+				else if (rec.RefreshKind != null && !(rec.RefreshUntil <= 0f) && !(time >= rec.RefreshUntil) && !(time < rec.NextReapplyAt))
 				{
-					value.NextReapplyAt = time + HostClassManager.ProgrammerCopyRefreshCadence(value.RefreshKind);
-					this.ApplyProgrammerCopyEffect(target, value);
+					rec.NextReapplyAt = time + HostClassManager.ProgrammerCopyRefreshCadence(rec.RefreshKind);
+					this.ApplyProgrammerCopyEffect(target, rec);
 				}
 			}
 			// Dead entries are collected first and removed after the loop, because a Dictionary
 			// cannot be changed while it is being enumerated.
-			if (list != null)
+			if (stale != null)
 			{
-				foreach (string key in list)
+				foreach (string key in stale)
 				{
 					this._programmerCopies.Remove(key);
 				}
@@ -283,18 +283,18 @@ namespace RollOfTheScout
 				return;
 			}
 			float time = Time.time;
-			foreach (KeyValuePair<string, HostClassManager.ProgrammerCopy> keyValuePair in this._programmerCopies)
+			foreach (KeyValuePair<string, HostClassManager.ProgrammerCopy> pair in this._programmerCopies)
 			{
-				HostClassManager.ProgrammerCopy value = keyValuePair.Value;
+				HostClassManager.ProgrammerCopy rec = pair.Value;
 				// Records with a RefreshKind are reapplied only by TickProgrammerCopyRefresh.
 				// Skipping them here keeps the two paths from both reapplying the same copy.
-				if (!(value.Interval <= 0f) && value.RefreshKind == null)
+				if (!(rec.Interval <= 0f) && rec.RefreshKind == null)
 				{
-					Character target = value.Target;
-					if (!(target == null) && !(target.photonView == null) && !(time < value.NextTickAt))
+					Character target = rec.Target;
+					if (target != null && target.photonView != null && !(time < rec.NextTickAt))
 					{
-						value.NextTickAt = time + value.Interval;
-						this.ApplyProgrammerCopyEffect(target, value);
+						rec.NextTickAt = time + rec.Interval;
+						this.ApplyProgrammerCopyEffect(target, rec);
 					}
 				}
 			}
@@ -306,9 +306,9 @@ namespace RollOfTheScout
 			{
 				return;
 			}
-			foreach (KeyValuePair<string, HostClassManager.ProgrammerCopy> keyValuePair in this._programmerCopies)
+			foreach (KeyValuePair<string, HostClassManager.ProgrammerCopy> pair in this._programmerCopies)
 			{
-				this.CleanupProgrammerCopy(keyValuePair.Value, reason);
+				this.CleanupProgrammerCopy(pair.Value, reason);
 			}
 			this._programmerCopies.Clear();
 		}
