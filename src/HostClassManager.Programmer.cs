@@ -336,11 +336,11 @@ namespace RollOfTheScout
 			}
 			if (rec.GroundItems != null)
 			{
-				foreach (GameObject gameObject in rec.GroundItems)
+				foreach (GameObject groundItem in rec.GroundItems)
 				{
-					if (gameObject != null)
+					if (groundItem != null)
 					{
-						PhotonNetwork.Destroy(gameObject);
+						PhotonNetwork.Destroy(groundItem);
 					}
 				}
 				rec.GroundItems.Clear();
@@ -387,9 +387,9 @@ namespace RollOfTheScout
 
 		private bool HasAnyNegativeStatus(Character p, List<CharacterAfflictions.STATUSTYPE> types)
 		{
-			foreach (CharacterAfflictions.STATUSTYPE statuskey in types)
+			foreach (CharacterAfflictions.STATUSTYPE type in types)
 			{
-				if (HostApi.GetStatus(p, statuskey) > 0f)
+				if (HostApi.GetStatus(p, type) > 0f)
 				{
 					return true;
 				}
@@ -405,29 +405,29 @@ namespace RollOfTheScout
 
 		private static bool HasObtainableProgrammerCopyEffect(ClassType cls)
 		{
-			string[] array = HostClassManager.ProgrammerCopyEffectPool(cls);
-			return array != null && array.Length != 0;
+			string[] pool = HostClassManager.ProgrammerCopyEffectPool(cls);
+			return pool != null && pool.Length != 0;
 		}
 
 		private List<CharacterAfflictions.STATUSTYPE> GetProgrammerStatusTypes()
 		{
-			string value = ModConfig.Programmer.CheatCleanTypes.Value;
+			string raw = ModConfig.Programmer.CheatCleanTypes.Value;
 			// The parsed list is cached per raw config string. If every entry is invalid, the
 			// empty result reparses on every call.
-			if (value == this._programmerStatusTypesRaw && this._programmerStatusTypes.Count > 0)
+			if (raw == this._programmerStatusTypesRaw && this._programmerStatusTypes.Count > 0)
 			{
 				return this._programmerStatusTypes;
 			}
-			this._programmerStatusTypesRaw = value;
+			this._programmerStatusTypesRaw = raw;
 			this._programmerStatusTypes.Clear();
-			foreach (string text in WeightedPicker.ParseList(value))
+			foreach (string token in WeightedPicker.ParseList(raw))
 			{
-				CharacterAfflictions.STATUSTYPE item;
+				CharacterAfflictions.STATUSTYPE type;
 				// IsDefined rejects numeric strings that TryParse accepts but that name no member.
 				// Duplicates are kept only once.
-				if (Enum.TryParse<CharacterAfflictions.STATUSTYPE>(text, out item) && Enum.IsDefined(typeof(CharacterAfflictions.STATUSTYPE), item) && !this._programmerStatusTypes.Contains(item))
+				if (Enum.TryParse<CharacterAfflictions.STATUSTYPE>(token, out type) && Enum.IsDefined(typeof(CharacterAfflictions.STATUSTYPE), type) && !this._programmerStatusTypes.Contains(type))
 				{
-					this._programmerStatusTypes.Add(item);
+					this._programmerStatusTypes.Add(type);
 				}
 			}
 			return this._programmerStatusTypes;
@@ -577,12 +577,12 @@ namespace RollOfTheScout
 
 		private static string PickProgrammerCopyEffect(ClassType cls)
 		{
-			string[] array = HostClassManager.ProgrammerCopyEffectPool(cls);
-			if (array == null || array.Length == 0)
+			string[] pool = HostClassManager.ProgrammerCopyEffectPool(cls);
+			if (pool == null || pool.Length == 0)
 			{
 				return null;
 			}
-			return array[UnityEngine.Random.Range(0, array.Length)];
+			return pool[UnityEngine.Random.Range(0, pool.Length)];
 		}
 
 		private void ApplyProgrammerCopyEffect(Character p, HostClassManager.ProgrammerCopy rec)
@@ -745,21 +745,21 @@ namespace RollOfTheScout
 				return;
 			case ClassType.Langwang:
 			{
-				List<WeightedItem> list = new List<WeightedItem>
+				List<WeightedItem> pool = new List<WeightedItem>
 				{
 					new WeightedItem(ModConfig.Langwang.GreenBerryItem.Value, ModConfig.Langwang.GreenBerryWeight.Value),
 					new WeightedItem(ModConfig.Langwang.PurpleBerryItem.Value, ModConfig.Langwang.PurpleBerryWeight.Value)
 				};
 				// Entries with blank prefab names are dropped before picking. If nothing usable is
 				// left, no item is given and Item1 stays unset.
-				list.RemoveAll((WeightedItem item) => string.IsNullOrWhiteSpace(item.PrefabName));
-				string text = WeightedPicker.Pick(list);
-				if (string.IsNullOrEmpty(text))
+				pool.RemoveAll((WeightedItem item) => string.IsNullOrWhiteSpace(item.PrefabName));
+				string picked = WeightedPicker.Pick(pool);
+				if (string.IsNullOrEmpty(picked))
 				{
 					return;
 				}
-				rec.Item1 = text;
-				this.GiveProgrammerCopyItem(p, text, "开挂·精品大果");
+				rec.Item1 = picked;
+				this.GiveProgrammerCopyItem(p, picked, "开挂·精品大果");
 				return;
 			}
 			default:
@@ -790,8 +790,8 @@ namespace RollOfTheScout
 			}
 			// When the inventory is full, the item is spawned at the target's feet. It is tracked
 			// in GroundItems so cleanup can destroy it over the network.
-			GameObject gameObject = HostApi.SpawnItemAtFeet(p, prefabName);
-			if (gameObject == null)
+			GameObject spawned = HostApi.SpawnItemAtFeet(p, prefabName);
+			if (spawned == null)
 			{
 				Plugin.Log.LogWarning(string.Concat(new string[]
 				{
@@ -813,7 +813,7 @@ namespace RollOfTheScout
 				{
 					activeProgrammerCopy.GroundItems = new List<GameObject>();
 				}
-				activeProgrammerCopy.GroundItems.Add(gameObject);
+				activeProgrammerCopy.GroundItems.Add(spawned);
 			}
 			Plugin.Log.LogInfo(string.Concat(new string[]
 			{
@@ -889,13 +889,13 @@ namespace RollOfTheScout
 			{
 				return null;
 			}
-			string text = this._ledger.IdOf(p);
-			if (string.IsNullOrEmpty(text))
+			string id = this._ledger.IdOf(p);
+			if (string.IsNullOrEmpty(id))
 			{
 				return null;
 			}
 			HostClassManager.ProgrammerCopy result;
-			this._programmerCopies.TryGetValue(text, out result);
+			this._programmerCopies.TryGetValue(id, out result);
 			return result;
 		}
 
