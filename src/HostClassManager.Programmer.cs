@@ -909,21 +909,21 @@ namespace RollOfTheScout
 			switch (cls)
 			{
 			case ClassType.Explorer:
-				if (!(effect == "高代谢"))
+				if (effect != "高代谢")
 				{
 					return 0f;
 				}
 				return 40f;
 			case ClassType.Leader:
-				if (!(effect == "号召"))
+				if (effect != "号召")
 				{
 					return 0f;
 				}
 				return 180f;
 			case ClassType.Doctor:
-				if (!(effect == "护理学"))
+				if (effect != "护理学")
 				{
-					if (!(effect == "毒理学"))
+					if (effect != "毒理学")
 					{
 						return 0f;
 					}
@@ -936,21 +936,21 @@ namespace RollOfTheScout
 			case ClassType.Pandora:
 				return 5f;
 			case ClassType.Necromancer:
-				if (!(effect == "亡灵"))
+				if (effect != "亡灵")
 				{
 					return 0f;
 				}
 				return 5f;
 			case ClassType.M:
-				if (!(effect == "耐受"))
+				if (effect != "耐受")
 				{
 					return 0f;
 				}
 				return 10f;
 			case ClassType.Savage:
-				if (!(effect == "自然韧性"))
+				if (effect != "自然韧性")
 				{
-					if (!(effect == "不拿拿"))
+					if (effect != "不拿拿")
 					{
 						return 0f;
 					}
@@ -963,11 +963,11 @@ namespace RollOfTheScout
 			case ClassType.Dancer:
 				return 60f;
 			case ClassType.Daihao:
-				if (!(effect == "脚滑"))
+				if (effect != "脚滑")
 				{
-					if (!(effect == "我们全都是"))
+					if (effect != "我们全都是")
 					{
-						if (!(effect == "生产"))
+						if (effect != "生产")
 						{
 							return 0f;
 						}
@@ -983,9 +983,9 @@ namespace RollOfTheScout
 					return 150f;
 				}
 			case ClassType.Saint:
-				if (!(effect == "教诲"))
+				if (effect != "教诲")
 				{
-					if (!(effect == "完美主义"))
+					if (effect != "完美主义")
 					{
 						return 0f;
 					}
@@ -996,9 +996,9 @@ namespace RollOfTheScout
 					return 10f;
 				}
 			case ClassType.MasterChef:
-				if (!(effect == "手暖炉"))
+				if (effect != "手暖炉")
 				{
-					if (!(effect == "破坏大师"))
+					if (effect != "破坏大师")
 					{
 						return 0f;
 					}
@@ -1009,9 +1009,9 @@ namespace RollOfTheScout
 					return 1f;
 				}
 			case ClassType.Qu:
-				if (!(effect == "区块链"))
+				if (effect != "区块链")
 				{
-					if (!(effect == "好多区"))
+					if (effect != "好多区")
 					{
 						return 0f;
 					}
@@ -1022,9 +1022,9 @@ namespace RollOfTheScout
 					return 7f;
 				}
 			case ClassType.Astronaut:
-				if (!(effect == "NASA"))
+				if (effect != "NASA")
 				{
-					if (!(effect == "轻飘飘"))
+					if (effect != "轻飘飘")
 					{
 						return 0f;
 					}
