@@ -602,7 +602,7 @@ namespace RollOfTheScout
 				this.GiveProgrammerCopyItem(p, rec.Item1, "开挂·开路");
 				return;
 			case ClassType.Leader:
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Curse);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Curse;
 				rec.Status1Amount = ModConfig.Leader.InitCurseAmount.Value;
 				rec.StaminaUndo = ModConfig.Leader.InitExtraStamina.Value;
 				rec.PetrifyRestore = HostApi.GetPetrify(p);
@@ -619,7 +619,7 @@ namespace RollOfTheScout
 				this.GiveProgrammerCopyBackpack(p, rec.Item1, "开挂·备战充分");
 				return;
 			case ClassType.Doctor:
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Injury);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Injury;
 				rec.Status1Amount = -Mathf.Min(0.05f, HostApi.GetStatus(p, rec.Status1.Value));
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
 				return;
@@ -635,7 +635,7 @@ namespace RollOfTheScout
 				return;
 			case ClassType.Necromancer:
 				rec.Item1 = "BookOfBones";
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Curse);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Curse;
 				rec.Status1Amount = ModConfig.Necromancer.InitCurseAmount.Value;
 				this.GiveProgrammerCopyItem(p, rec.Item1, "开挂·骸骨");
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
@@ -649,9 +649,9 @@ namespace RollOfTheScout
 				this.GiveProgrammerCopyItem(p, rec.Item1, "开挂·不拿拿");
 				return;
 			case ClassType.Scout:
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Injury);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Injury;
 				rec.Status1Amount = -Mathf.Min(0.025f, HostApi.GetStatus(p, rec.Status1.Value));
-				rec.Status2 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Hunger);
+				rec.Status2 = CharacterAfflictions.STATUSTYPE.Hunger;
 				rec.Status2Amount = -Mathf.Min(0.025f, HostApi.GetStatus(p, rec.Status2.Value));
 				HostApi.ApplyStatusPair(p, rec.Status1.Value, rec.Status1Amount, rec.Status2.Value, rec.Status2Amount);
 				return;
@@ -668,7 +668,7 @@ namespace RollOfTheScout
 				this.GiveProgrammerCopyItem(p, rec.Item1, "开挂·生产");
 				return;
 			case ClassType.Saint:
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Hunger);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Hunger;
 				rec.Status1Amount = -Mathf.Min(1f, HostApi.GetStatus(p, rec.Status1.Value));
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
 				return;
@@ -685,7 +685,7 @@ namespace RollOfTheScout
 					this.GiveProgrammerCopyItem(p, rec.Item2, "开挂·顶级玩家");
 					return;
 				}
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Curse);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Curse;
 				rec.Status1Amount = ModConfig.Challenger.InitCurseAmount.Value;
 				rec.PetrifyRestore = HostApi.GetPetrify(p);
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
@@ -700,7 +700,7 @@ namespace RollOfTheScout
 				this.GiveProgrammerCopyItem(p, rec.Item1, "开挂·后勤保障");
 				return;
 			case ClassType.Pacifist:
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Curse);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Curse;
 				rec.Status1Amount = ModConfig.Pacifist.InitCurseAmount.Value;
 				HostApi.ApplyStatus(p, rec.Status1.Value, rec.Status1Amount);
 				return;
@@ -737,9 +737,9 @@ namespace RollOfTheScout
 				this.GiveProgrammerCopyItem(p, rec.Item1, "开挂·好多区");
 				return;
 			case ClassType.Astronaut:
-				rec.Status1 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Hot);
+				rec.Status1 = CharacterAfflictions.STATUSTYPE.Hot;
 				rec.Status1Amount = -Mathf.Min(0.05f, HostApi.GetStatus(p, rec.Status1.Value));
-				rec.Status2 = new CharacterAfflictions.STATUSTYPE?(CharacterAfflictions.STATUSTYPE.Cold);
+				rec.Status2 = CharacterAfflictions.STATUSTYPE.Cold;
 				rec.Status2Amount = -Mathf.Min(0.05f, HostApi.GetStatus(p, rec.Status2.Value));
 				HostApi.ApplyStatusPair(p, rec.Status1.Value, rec.Status1Amount, rec.Status2.Value, rec.Status2Amount);
 				return;
