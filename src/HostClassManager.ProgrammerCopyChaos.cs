@@ -29,7 +29,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 // m.
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 30f))
                 {
-                    if (!(character == null) && !IsDead(character))
+                    if (character != null && !IsDead(character))
                     {
                         HostApi.BoostExtraStamina(character, 0.25f);
                         HostApi.ApplyStatusPair(character, CharacterAfflictions.STATUSTYPE.Injury, -0.05f,
@@ -49,7 +49,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 int affected = 0;
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 5f))
                 {
-                    if (!(character == null) && !IsDead(character))
+                    if (character != null && !IsDead(character))
                     {
                         if (toxicity)
                         {
@@ -76,7 +76,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 {
                     // Excludes the caster and anyone transcendent or immune to Pandora. Only other
                     // eligible players receive a box.
-                    if (!(character == null) && !(character == p) && !IsDead(character) && !IsTranscendent(character) &&
+                    if (character != null && character != p && !IsDead(character) && !IsTranscendent(character) &&
                         !IsPandoraImmune(character) && !IsMilesPandoraImmune(character))
                     {
                         GrantPandoraBox(character);
@@ -93,7 +93,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 int n = 0;
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 15f))
                 {
-                    if (!(character == null) && !(character == p) && !IsDead(character))
+                    if (character != null && character != p && !IsDead(character))
                     {
                         // Skeletons gain extra stamina and everyone else in range is poisoned.
                         // Both kinds count toward n.
@@ -146,15 +146,15 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 int n = 0;
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 50f))
                 {
-                    if (!(character == null) && !(character == p) && !IsDead(character) && _ledger.GetClass(character) == ClassType.Daihao)
+                    if (character != null && character != p && !IsDead(character) && _ledger.GetClass(character) == ClassType.Daihao)
                         n++;
                 }
 
                 if (n > 0)
                 {
-                    HostApi.ApplyStatus(p, CharacterAfflictions.STATUSTYPE.Injury, -0.025f * (float)n);
+                    HostApi.ApplyStatus(p, CharacterAfflictions.STATUSTYPE.Injury, -0.025f * n);
                     Plugin.Log.LogInfo(
-                        $"[RollOfTheScout] 开挂·我们全都是：{Nick(p)} 半径 {50f:0.#} 米内有 {n} 名待皓，损伤-{0.025f * (float)n * 100f:0.#}"
+                        $"[RollOfTheScout] 开挂·我们全都是：{Nick(p)} 半径 {50f:0.#} 米内有 {n} 名待皓，损伤-{0.025f * n * 100f:0.#}"
                     );
                 }
 
@@ -171,7 +171,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 int n = 0;
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 10f))
                 {
-                    if (!(character == null) && !(character == p) && !IsDead(character))
+                    if (character != null && character != p && !IsDead(character))
                     {
                         HostApi.BoostExtraStamina(character, 0.025f);
                         HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Drowsy, 0.1f);
@@ -201,7 +201,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 int affectedQus = 0;
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 30f))
                 {
-                    if (!(character == null) && !(character == p) && !IsDead(character) && _ledger.GetClass(character) == ClassType.Qu)
+                    if (character != null && character != p && !IsDead(character) && _ledger.GetClass(character) == ClassType.Qu)
                         affectedQus++;
                 }
 
@@ -212,10 +212,10 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 if (finalLayers <= 0)
                     break;
 
-                HostApi.ApplyStatus(p, CharacterAfflictions.STATUSTYPE.Hunger, -0.025f * (float)finalLayers);
-                HostApi.BoostExtraStamina(p, 0.025f * (float)finalLayers);
+                HostApi.ApplyStatus(p, CharacterAfflictions.STATUSTYPE.Hunger, -0.025f * finalLayers);
+                HostApi.BoostExtraStamina(p, 0.025f * finalLayers);
                 Plugin.Log.LogInfo(
-                    $"[RollOfTheScout] 开挂·好多区：{Nick(p)} 层数 {finalLayers}（虫儿 {n} + 附近区 {affectedQus}），饥饿-{0.025f * (float)finalLayers * 100f:0.#}、额外体力+{0.025f * (float)finalLayers * 100f:0.#}"
+                    $"[RollOfTheScout] 开挂·好多区：{Nick(p)} 层数 {finalLayers}（虫儿 {n} + 附近区 {affectedQus}），饥饿-{0.025f * finalLayers * 100f:0.#}、额外体力+{0.025f * finalLayers * 100f:0.#}"
                 );
                 break;
             }
