@@ -197,17 +197,17 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                     break;
                 }
 
-                int n = CountItemInInventory(p, "EarlyWorm");
-                int affectedQus = 0;
+                int worms = CountItemInInventory(p, "EarlyWorm");
+                int nearbyQu = 0;
                 foreach (Character character in HostApi.GetCharactersInRadius(p.Center, 30f))
                 {
                     if (character != null && character != p && !IsDead(character) && _ledger.GetClass(character) == ClassType.Qu)
-                        affectedQus++;
+                        nearbyQu++;
                 }
 
                 // Layers are worms carried plus nearby Qu, capped at 4. For example, 3 worms and 2
                 // Qu gives min(4, 5) = 4, which means Hunger −0.1 and extra stamina +0.1.
-                int finalLayers = Mathf.Min(4, n + affectedQus);
+                int finalLayers = Mathf.Min(4, worms + nearbyQu);
                 // With no worms and no Qu nearby, nothing is applied or logged.
                 if (finalLayers <= 0)
                     break;
@@ -215,7 +215,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 HostApi.ApplyStatus(p, CharacterAfflictions.STATUSTYPE.Hunger, -0.025f * finalLayers);
                 HostApi.BoostExtraStamina(p, 0.025f * finalLayers);
                 Plugin.Log.LogInfo(
-                    $"[RollOfTheScout] 开挂·好多区：{Nick(p)} 层数 {finalLayers}（虫儿 {n} + 附近区 {affectedQus}），饥饿-{0.025f * finalLayers * 100f:0.#}、额外体力+{0.025f * finalLayers * 100f:0.#}"
+                    $"[RollOfTheScout] 开挂·好多区：{Nick(p)} 层数 {finalLayers}（虫儿 {worms} + 附近区 {nearbyQu}），饥饿-{0.025f * finalLayers * 100f:0.#}、额外体力+{0.025f * finalLayers * 100f:0.#}"
                 );
                 break;
             }
