@@ -708,7 +708,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
         string prefabName = ModConfig.ChaosEnderman.WarpFungusItem.Value;
         if (string.IsNullOrEmpty(prefabName)) return;
 
-        if (HostApi.GiveItemToInventorySlots(character, prefabName, out var target))
+        if (HostApi.GiveItemToInventorySlots(character, prefabName, out var slot))
         {
             Plugin.Log.LogInfo($"[RollOfTheScout] {reason}：{Nick(character)} 获得 1 个 {prefabName}。");
         }
