@@ -492,7 +492,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
                 float current = GetChaosStatusValue(character, watched);
                 // A missing baseline counts as no increase. The 0.0001 margin keeps float noise
                 // from triggering a swap.
-                bool increased = state.Baseline.TryGetValue(watched, out float baseline) && current > baseline + 0.0001f;
+                bool increased = state.Baseline.TryGetValue(watched, out float baseline) && current > baseline + ChaosStatusEpsilon;
 
                 // Always re-snapshot every watched status as the new baseline.
                 for (int i = 0; i < pool.Count; i++)
@@ -693,7 +693,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
             if (_chaosEatGuardUntil.TryGetValue(id, out float until) && Time.time < until)
                 return;
             // Reports within 0.5 s of the last applied penalty are ignored for this id.
-            _chaosEatGuardUntil[id] = Time.time + 0.5f;
+            _chaosEatGuardUntil[id] = Time.time + ChaosEatDedupWindow;
         }
 
         HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Injury, injury);

@@ -470,7 +470,7 @@ namespace RollOfTheScout
                 // Characters without an id get no guard.
                 if (_astronautEatGuardUntil.TryGetValue(id, out var until) && Time.time < until)
                     return;
-                _astronautEatGuardUntil[id] = Time.time + 0.5f;
+                _astronautEatGuardUntil[id] = Time.time + AstronautEatDedupWindow;
             }
 
             HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Poison, poison);
@@ -581,7 +581,7 @@ namespace RollOfTheScout
                 // of players who are not Langwang.
                 if (_langwangEatGuardUntil.TryGetValue(id, out var until) && Time.time < until)
                     return;
-                _langwangEatGuardUntil[id] = Time.time + 0.5f;
+                _langwangEatGuardUntil[id] = Time.time + LangwangEatDedupWindow;
             }
 
             if (cls == ClassType.Langwang)
