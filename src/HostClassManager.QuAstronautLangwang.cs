@@ -496,16 +496,16 @@ namespace RollOfTheScout
         private void GrantLangwangBerry(Character langwang)
         {
             var items = new List<WeightedItem>(2);
-            string g = ModConfig.Langwang.GreenBerryItem.Value;
-            string p = ModConfig.Langwang.PurpleBerryItem.Value;
+            string green = ModConfig.Langwang.GreenBerryItem.Value;
+            string purple = ModConfig.Langwang.PurpleBerryItem.Value;
             // Negative weights are clamped to zero, and zero-weight entries are dropped before the
             // pick.
-            int gw = Mathf.Max(0, ModConfig.Langwang.GreenBerryWeight.Value);
-            int pw = Mathf.Max(0, ModConfig.Langwang.PurpleBerryWeight.Value);
-            if (!string.IsNullOrEmpty(g) && gw > 0)
-                items.Add(new WeightedItem(g, gw));
-            if (!string.IsNullOrEmpty(p) && pw > 0)
-                items.Add(new WeightedItem(p, pw));
+            int greenWeight = Mathf.Max(0, ModConfig.Langwang.GreenBerryWeight.Value);
+            int purpleWeight = Mathf.Max(0, ModConfig.Langwang.PurpleBerryWeight.Value);
+            if (!string.IsNullOrEmpty(green) && greenWeight > 0)
+                items.Add(new WeightedItem(green, greenWeight));
+            if (!string.IsNullOrEmpty(purple) && purpleWeight > 0)
+                items.Add(new WeightedItem(purple, purpleWeight));
             if (items.Count == 0) return;
 
             string picked = WeightedPicker.Pick(items);
@@ -705,13 +705,13 @@ namespace RollOfTheScout
 
         private void GrantProgrammerBug(Character programmer)
         {
-            string existing = ModConfig.Programmer.BugTickItem.Value;
+            string tick = ModConfig.Programmer.BugTickItem.Value;
             string scorpion = ModConfig.Programmer.BugScorpionItem.Value;
             string worm = ModConfig.Programmer.BugWormItem.Value;
 
             var items = new List<WeightedItem>(3);
-            if (!string.IsNullOrWhiteSpace(existing))
-                items.Add(new WeightedItem(existing, ModConfig.Programmer.BugTickWeight.Value));
+            if (!string.IsNullOrWhiteSpace(tick))
+                items.Add(new WeightedItem(tick, ModConfig.Programmer.BugTickWeight.Value));
             if (!string.IsNullOrWhiteSpace(scorpion))
                 items.Add(new WeightedItem(scorpion, ModConfig.Programmer.BugScorpionWeight.Value));
             if (!string.IsNullOrWhiteSpace(worm))
@@ -736,7 +736,7 @@ namespace RollOfTheScout
             float spawnPoison = 0f;
             // Poison is chosen by matching the picked name against the configured names. If the
             // tick and scorpion names are the same, tick poison is used. The worm adds no poison.
-            if (picked == existing) spawnPoison = ModConfig.Programmer.BugTickPoison.Value;
+            if (picked == tick) spawnPoison = ModConfig.Programmer.BugTickPoison.Value;
             else if (picked == scorpion) spawnPoison = ModConfig.Programmer.BugScorpionPoison.Value;
             if (spawnPoison != 0f) HostApi.ApplyStatus(programmer, CharacterAfflictions.STATUSTYPE.Poison, spawnPoison);
             Plugin.Log.LogInfo($"[RollOfTheScout] BUG：{Nick(programmer)} 获得 {picked}{(spawnPoison != 0f ? $"，中毒+{spawnPoison * 100f:0.#}" : "")}");
