@@ -615,9 +615,8 @@ namespace RollOfTheScout
                 // fibrosis blacklist.
                 if (fibPerEat > 0f)
                 {
-                    var fibBl = ModConfig.Langwang.FibrosisBlacklist.Value;
-                    bool blkFib = NameListContains(fibBl, ref _fibrosisBlacklistRaw, _fibrosisBlacklist, prefabName);
-                    if (!blkFib)
+                    bool blacklisted = NameListContains(ModConfig.Langwang.FibrosisBlacklist.Value, ref _fibrosisBlacklistRaw, _fibrosisBlacklist, prefabName);
+                    if (!blacklisted)
                     {
                         HostApi.ApplyStatus(character, CharacterAfflictions.STATUSTYPE.Injury, fibPerEat);
                         Plugin.Log.LogInfo($"[RollOfTheScout] 纤维化：{Nick(character)} 食用物品（{prefabName}），损伤+{fibPerEat * 100f:0.#}");
