@@ -8,10 +8,10 @@ namespace RollOfTheScout
     public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
     {
         // 食物判定所用的物品标签与数据键（数值与游戏内枚举一致）。
-        private const Item.ItemTags SpaceFoodTag = (Item.ItemTags)2;
-        private const Item.ItemTags FoodTagA = (Item.ItemTags)4;
-        private const Item.ItemTags FoodTagB = (Item.ItemTags)8;
-        private const DataEntryKey FoodDataKey = (DataEntryKey)1;
+        private const Item.ItemTags SpaceFoodTag = Item.ItemTags.PackagedFood;
+        private const Item.ItemTags FoodTagA = Item.ItemTags.Berry;
+        private const Item.ItemTags FoodTagB = Item.ItemTags.Mushroom;
+        private const DataEntryKey FoodDataKey = DataEntryKey.CookedAmount;
 
         // NASA：体温状态增量超过此值才视为「获得」。
         private const float NasaGainThreshold = 0.0125f;
