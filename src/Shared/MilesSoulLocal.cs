@@ -60,7 +60,7 @@ namespace RollOfTheScout.Shared
         }
 
         private bool IsActive(Character local)
-            => local != null && _state != null && _classCode == 26 && PhotonNetwork.InRoom && !PhotonNetwork.IsMasterClient;
+            => local != null && _state != null && _classCode == (int)ClassType.MilesSoul && PhotonNetwork.InRoom && !PhotonNetwork.IsMasterClient;
 
         private void Update()
         {
@@ -101,12 +101,12 @@ namespace RollOfTheScout.Shared
                         if (pair.Key == own) code = pair.Value;
                     _classCode = code;
                     // A MilesSoul without the settings asks for them at once; any other class drops them.
-                    if (code != 26) _state = null;
+                    if (code != (int)ClassType.MilesSoul) _state = null;
                     else if (_state == null) _nextHello = 0f;
                 }
                 else if (type == 8 && TryParseState(payload))
                 {
-                    _classCode = 26;
+                    _classCode = (int)ClassType.MilesSoul;
                     if (IsActive(Character.localCharacter)) ClassDisplayNet.SendToHost(10, MilesSoulCode);
                 }
             }
