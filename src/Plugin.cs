@@ -244,8 +244,8 @@ namespace RollOfTheScout
                 prefix: null, postfix: AccessTools.Method(typeof(CheckpointFlagPatch), nameof(CheckpointFlagPatch.Postfix)));
 
             // 表情动作 RPCA_PlayRemove
-            var removeEmotePlayed = ResolveMethod(typeof(CharacterAnimations), "RPCA_PlayRemove", typeof(string));
-            TryPatch("CharacterAnimations.RPCA_PlayRemove", removeEmotePlayed,
+            var playRemoveRpc = ResolveMethod(typeof(CharacterAnimations), "RPCA_PlayRemove", typeof(string));
+            TryPatch("CharacterAnimations.RPCA_PlayRemove", playRemoveRpc,
                 prefix: null, postfix: AccessTools.Method(typeof(EmotePatch), nameof(EmotePatch.Postfix)));
 
             // 挑战者·不屑：拨弄队友
