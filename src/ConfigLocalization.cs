@@ -51,13 +51,13 @@ namespace RollOfTheScout
 
         internal static string Key(string zhSection, string zhKey)
         {
-            (string K, string D) e;
-            if (!Entries.TryGetValue(Index(zhSection, zhKey), out e) || string.IsNullOrEmpty(e.K))
+            (string key, string desc) entry;
+            if (!Entries.TryGetValue(Index(zhSection, zhKey), out entry) || string.IsNullOrEmpty(entry.key))
                 return zhKey;
             // A key that is already English is left unchanged rather than doubled.
-            if (string.Equals(e.K, zhKey, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(entry.key, zhKey, StringComparison.OrdinalIgnoreCase))
                 return zhKey;
-            return BuildBilingualKey(zhKey, e.K, e.D) + zhKey;
+            return BuildBilingualKey(zhKey, entry.key, entry.desc) + zhKey;
         }
 
         /// <summary>
@@ -220,11 +220,11 @@ namespace RollOfTheScout
 
         internal static string Desc(string zhSection, string zhKey, string zhDescription)
         {
-            (string K, string D) e;
-            if (!Entries.TryGetValue(Index(zhSection, zhKey), out e) || string.IsNullOrEmpty(e.D))
+            (string key, string desc) entry;
+            if (!Entries.TryGetValue(Index(zhSection, zhKey), out entry) || string.IsNullOrEmpty(entry.desc))
                 return zhDescription;
             // English goes on its own line above the Chinese text.
-            return e.D + "\n" + zhDescription;
+            return entry.desc + "\n" + zhDescription;
         }
 
         private static string Index(string zhSection, string zhKey)
