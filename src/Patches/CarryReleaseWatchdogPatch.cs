@@ -51,8 +51,8 @@ namespace RollOfTheScout.Patches
                 // config file. A failure in any of them counts as not found.
                 foreach (System.Reflection.Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    string n = asm != null ? asm.GetName().Name : null;
-                    if (!string.IsNullOrEmpty(n) && n.IndexOf("piggyback", StringComparison.OrdinalIgnoreCase) >= 0) { found = true; break; }
+                    string name = asm != null ? asm.GetName().Name : null;
+                    if (!string.IsNullOrEmpty(name) && name.IndexOf("piggyback", StringComparison.OrdinalIgnoreCase) >= 0) { found = true; break; }
                 }
             }
             catch { }
@@ -147,8 +147,8 @@ namespace RollOfTheScout.Patches
 
                 bool modPresent    = AwakeCarryModPresent();
                 bool wasDowned     = carried != null && carried.photonView != null
-                                     && DownedDuringCarry.TryGetValue(carried.photonView.ViewID, out bool _dng) && _dng;
-                bool playerDowned  = DownedDuringCarry.TryGetValue(viewId, out bool _self) && _self;
+                                     && DownedDuringCarry.TryGetValue(carried.photonView.ViewID, out bool carriedDowned) && carriedDowned;
+                bool playerDowned  = DownedDuringCarry.TryGetValue(viewId, out bool selfDowned) && selfDowned;
                 bool carriedValid  = carried != null && carried.data != null && carried.photonView != null;
                 // A revival counts as broken only without the awake-carry mod, because with it
                 // carrying a conscious player is valid.
