@@ -474,14 +474,14 @@ namespace RollOfTheScout
                 }
             }
 
-            _daihaoSliplTimer += dt;
+            _daihaoSlipTimer += dt;
             float daihaoSlipInterval = ModConfig.Daihao.SlipIntervalSeconds.Value;
             // Same one-warning-per-cycle scheme as the dancer. The text is the same
             // BackflipWarnText, and the slip timer runs independently of the dancer timer.
-            if (daihaoSlipInterval > 0f && !_daihaoSliplWarned
-                && daihaoSlipInterval - _daihaoSliplTimer <= BackflipWarnLeadSeconds)
+            if (daihaoSlipInterval > 0f && !_daihaoSlipWarned
+                && daihaoSlipInterval - _daihaoSlipTimer <= BackflipWarnLeadSeconds)
             {
-                _daihaoSliplWarned = true;
+                _daihaoSlipWarned = true;
                 if (_ledger.HasClassInRoom(ClassType.Daihao))
                 {
                     foreach (Character ch in characters)
@@ -492,10 +492,10 @@ namespace RollOfTheScout
                     }
                 }
             }
-            if (daihaoSlipInterval > 0f && _daihaoSliplTimer >= daihaoSlipInterval)
+            if (daihaoSlipInterval > 0f && _daihaoSlipTimer >= daihaoSlipInterval)
             {
-                _daihaoSliplTimer = 0f;
-                _daihaoSliplWarned = false;
+                _daihaoSlipTimer = 0f;
+                _daihaoSlipWarned = false;
                 if (_ledger.HasClassInRoom(ClassType.Daihao))
                 {
                     foreach (Character ch in characters)

@@ -99,9 +99,9 @@ namespace RollOfTheScout
         private float _scoutAllyStaminaTimer;
         private float _dancerDanceTimer;
         private bool _dancerFrenzyWarned;
-        private bool _daihaoSliplWarned;
+        private bool _daihaoSlipWarned;
         private float _daihaoVoiceTimer;
-        private float _daihaoSliplTimer;
+        private float _daihaoSlipTimer;
         private float _daihaoEggTimer;
         private float _daihaoEggStaminaTimer;
         private float _daihaoAllSameTimer;
