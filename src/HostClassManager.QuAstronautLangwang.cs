@@ -9,9 +9,9 @@ namespace RollOfTheScout
     {
         // 食物判定所用的物品标签与数据键（数值与游戏内枚举一致）。
         private const Item.ItemTags SpaceFoodTag = Item.ItemTags.PackagedFood;
-        private const Item.ItemTags FoodTagA = Item.ItemTags.Berry;
-        private const Item.ItemTags FoodTagB = Item.ItemTags.Mushroom;
-        private const DataEntryKey FoodDataKey = DataEntryKey.CookedAmount;
+        private const Item.ItemTags BerryTag = Item.ItemTags.Berry;
+        private const Item.ItemTags MushroomTag = Item.ItemTags.Mushroom;
+        private const DataEntryKey CookedAmountKey = DataEntryKey.CookedAmount;
 
         // NASA：体温状态增量超过此值才视为「获得」。
         private const float NasaGainThreshold = 0.0125f;
@@ -378,8 +378,8 @@ namespace RollOfTheScout
                 var tags = item.itemTags;
                 // Food here means the food tags or the data entry. Unlike IsEdibleItem, items that
                 // only restore hunger do not count.
-                if (tags.HasFlag(FoodTagA) || tags.HasFlag(FoodTagB) || tags.HasFlag(SpaceFoodTag)) return true;
-                var data = item.GetData<IntItemData>(FoodDataKey);
+                if (tags.HasFlag(BerryTag) || tags.HasFlag(MushroomTag) || tags.HasFlag(SpaceFoodTag)) return true;
+                var data = item.GetData<IntItemData>(CookedAmountKey);
                 if (data != null && data.Value >= 1) return true;
             }
             catch (Exception e)
@@ -399,8 +399,8 @@ namespace RollOfTheScout
                 if (item.GetComponent<Action_RestoreHunger>() != null) return true;
                 if (string.Equals(PrefabNameOf(item), "AloeVera", StringComparison.OrdinalIgnoreCase)) return true;
                 var tags = item.itemTags;
-                if (tags.HasFlag(FoodTagA) || tags.HasFlag(FoodTagB) || tags.HasFlag(SpaceFoodTag)) return true;
-                var data = item.GetData<IntItemData>(FoodDataKey);
+                if (tags.HasFlag(BerryTag) || tags.HasFlag(MushroomTag) || tags.HasFlag(SpaceFoodTag)) return true;
+                var data = item.GetData<IntItemData>(CookedAmountKey);
                 if (data != null && data.Value >= 1) return true;
             }
             catch (Exception e)
@@ -418,8 +418,8 @@ namespace RollOfTheScout
                 // This is the same as IsEdibleItem except that AloeVera is not matched by name.
                 if (item.GetComponent<Action_RestoreHunger>() != null) return true;
                 var tags = item.itemTags;
-                if (tags.HasFlag(FoodTagA) || tags.HasFlag(FoodTagB) || tags.HasFlag(SpaceFoodTag)) return true;
-                var data = item.GetData<IntItemData>(FoodDataKey);
+                if (tags.HasFlag(BerryTag) || tags.HasFlag(MushroomTag) || tags.HasFlag(SpaceFoodTag)) return true;
+                var data = item.GetData<IntItemData>(CookedAmountKey);
                 if (data != null && data.Value >= 1) return true;
             }
             catch (Exception e)
@@ -437,7 +437,7 @@ namespace RollOfTheScout
                 // Only the space-food tag or the data entry count. The other food tags do not make
                 // an item allowed.
                 if (item.itemTags.HasFlag(SpaceFoodTag)) return true;
-                var data = item.GetData<IntItemData>(FoodDataKey);
+                var data = item.GetData<IntItemData>(CookedAmountKey);
                 if (data != null && data.Value >= 1) return true;
             }
             catch (Exception e)
