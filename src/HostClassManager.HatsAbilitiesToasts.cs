@@ -212,7 +212,7 @@ public sealed partial class HostClassManager : MonoBehaviour, IOnEventCallback
 		if (string.IsNullOrEmpty(emoteName))
 			return;
 		// Accepts either the exact animation name or any name that normalizes to "shrug".
-		if (!string.Equals(emoteName, "A_Scout_Emote_Shrug", StringComparison.OrdinalIgnoreCase) && !string.Equals(NormalizeEmoteName(emoteName), "shrug", StringComparison.OrdinalIgnoreCase))
+		if (!string.Equals(emoteName, EmoteShrug, StringComparison.OrdinalIgnoreCase) && !string.Equals(NormalizeEmoteName(emoteName), "shrug", StringComparison.OrdinalIgnoreCase))
 			return;
 		if (character == null || character.photonView == null || character.photonView.Owner == null)
 			return;

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using ExitGames.Client.Photon;
 using Zorro.Core;
-using WeightedItem = RollOfTheScout.WeightedItem;
 
 namespace RollOfTheScout;
 using Player = Photon.Realtime.Player;
